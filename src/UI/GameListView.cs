@@ -330,7 +330,7 @@ namespace SensiSync.UI
                 Theme.DrawText(g, row.Action, af, ok ? Theme.Success : Theme.TextDim,
                     new Rectangle(cx + checkW, ar.Y, txtW + 4, ar.Height), TextFormatFlags.VerticalCenter);
             }
-            else if (row.ActionKind == ButtonKind.Accent)
+            else if (row.ActionKind == ButtonKind.Primary)
             {
                 Theme.FillRound(g, showAction ? Theme.AccentHover : Theme.Accent, ar, Theme.S(8f));
                 Theme.DrawText(g, row.Action, af, Theme.OnAccent, ar, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
