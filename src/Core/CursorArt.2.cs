@@ -240,7 +240,7 @@ namespace SensiSync.Core
         static Glyph Themed(CursorLook look, CursorRole role, int f)
         {
             // A motif overrides the theme completely; the theme switch below is never reached.
-            if (look.Style.Motif != CursorMotif.None) return MotifGlyph(look, role, f);
+            if (look.Style.Motif != Motif.None) return MotifGlyph(look, role, f);
 
             System.Drawing.Color c = look.Color;
             Glyph g = new Glyph();

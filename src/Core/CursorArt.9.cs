@@ -134,7 +134,7 @@ namespace SensiSync.Core
         /// <summary>
         /// Pairs each CursorMotion value with the label shown for it.
         /// </summary>
-        public static readonly (CursorMotion Value, string Label)[] Motions = { (CursorMotion.None, "Sem animação extra"), (CursorMotion.Waves, "Ondas"), (CursorMotion.Shine, "Reflexo"), (CursorMotion.Sparkle, "Faíscas"), (CursorMotion.Breathe, "Pulsar"), (CursorMotion.Orbit, "Órbita") };
+        public static readonly (CursorMotion Motion, string Label)[] Motions = { (CursorMotion.None, "Sem animação extra"), (CursorMotion.Waves, "Ondas"), (CursorMotion.Shine, "Reflexo"), (CursorMotion.Sparkle, "Faíscas"), (CursorMotion.Breathe, "Pulsar"), (CursorMotion.Orbit, "Órbita") };
         /// <summary>
         /// There is one entry per frame of the twelve-frame cycle. DrawSurvival indexes it with the
         /// frame number directly, so a frame at or above 12 throws. Values must stay within 0..1 to
@@ -168,10 +168,10 @@ namespace SensiSync.Core
         private struct br { public PointF nose; public float angle; public float s; }
         private struct cm { public float[] swing; public int f; public PointF pivot; }
             /// <summary>
-            /// Only Edge, Shape and Line parts count as Outlined; Dot, Fill and Overlay parts do
-            /// not. A null Stroke, Width or Glow means no value was given.
+            /// Only Shape, Dim and Accent parts count as Outlined; Line, Dot, Fill and Overlay parts
+            /// do not. A null Stroke, Width or Glow means no value was given.
             /// </summary>
-            private sealed class GlyphPart { public GraphicsPath Path; public Part Kind; public Func<RectangleF, Brush> Brush; public Color? Stroke; public float? Width; public Color? Glow; public bool NoGlow; public bool Crisp, ClipToBody; public bool Outlined { get { Part kind = Kind; return kind == Part.Edge || kind == Part.Shape || kind == Part.Line; } } }
+            private sealed class GlyphPart { public GraphicsPath Path; public Part Kind; public Func<RectangleF, Brush> Brush; public Color? Stroke; public float? Width; public Color? Glow; public bool NoGlow; public bool Crisp, ClipToBody; public bool Outlined { get { Part kind = Kind; return kind == Part.Shape || kind == Part.Dim || kind == Part.Accent; } } }
         /// <summary>
         /// The hotspot defaults to (16, 16) unless a glyph sets its own.
         /// </summary>

@@ -20,8 +20,8 @@ namespace SensiSync.Core
             // two ray spacings, and the loop wraps without a jump.
             for (int a = 0; a < 8; a++)        // straight rays
                 m.Shape(Move(RoundRect(6.2f, -0.7f, 3.6f, 1.4f, 0.6f), 0, liftY, a * 45f + m.F * 7.5f),
-                    Solid(m.C), fill: 0.7f);
-            m.Shape(Circle(0, liftY, 5f), Linear(Mix(m.C, Color.White, 0.4f), m.C, 90f), fill: 0.7f, glow: m.C);
+                    Solid(m.C), width: 0.7f);
+            m.Shape(Circle(0, liftY, 5f), Linear(Mix(m.C, Color.White, 0.4f), m.C, 90f), width: 0.7f, glow: m.C);
             if (!m.Large) return;
             m.Shape(Poly(-9, 6.5f, 9, 6.5f, 7, 11, -11, 11), Solid(Hex(0x1E3A8A)), Hex(0xE5E7EB), 0.5f);
             m.Stroke(Line(-10f, 8.75f, 8f, 8.75f), Color.FromArgb(160, 255, 255, 255), 0.3f);

@@ -25,7 +25,7 @@ internal static partial class CursorArt {
     /// Order is fixed: Básicos, Animados, Jogos, then the remaining topic categories in order of
     /// first appearance. Topic themes tagged Animados or Jogos follow the built-in ones.
     /// </summary>
-    public static IEnumerable<(string, CursorStyle[])> Categories() {
+    public static IEnumerable<(string Category, CursorStyle[] Styles)> Categories() {
         yield return ("Básicos", Styles);
         yield return ("Animados", Themes.Concat(TopicThemes.Where(t => t.Category == "Animados")).ToArray());
         yield return ("Jogos", GameThemes.Concat(TopicThemes.Where(t => t.Category == "Jogos")).ToArray());
@@ -44,9 +44,9 @@ internal static partial class CursorArt {
             || style.Theme == CursorTheme.Soccer || style.Theme == CursorTheme.Racing;
     }
     public static bool IsAnimated(CursorStyle style, CursorRole role, bool badge = true) {
-        // AppStarting and Working always animate. Arrow animates for any motif or theme other than
+        // AppStarting and Wait always animate. Arrow animates for any motif or theme other than
         // Rainbow or Sniper, but with badges off only if the style has no badge.
-        return role == CursorRole.AppStarting || role == CursorRole.Working
+        return role == CursorRole.AppStarting || role == CursorRole.Wait
             || (role == CursorRole.Arrow && (badge || !HasBadge(style)) && (
                 (style.Motif != Motif.None && style.Motif != Motif.Media && style.Motif != Motif.Units)
                 || (style.Theme != CursorTheme.None && style.Theme != CursorTheme.Rainbow && style.Theme != CursorTheme.Sniper)))

@@ -229,7 +229,7 @@ namespace SensiSync.UI
             // Themed or motif styles that are not the current selection use their own built-in
             // colour, glow and finish, so their thumbnails show the design as intended. The
             // selected style, and plain styles, follow the user's controls instead.
-            if (!ReferenceEquals(gallery.Selected?.Style, style) && (style.Theme != ThemeKind.None || style.Motif != MotifKind.None))
+            if (!ReferenceEquals(gallery.Selected?.Style, style) && (style.Theme != CursorTheme.None || style.Motif != Motif.None))
                 return new CursorLook { Style = style, Color = style.DefaultColor ?? swatches.Value, Glow = style.Glow,
                     Shadow = style.Finish == CursorFinish.Solid, Badge = badgeSwitch.Checked };
             return LookFor(style);

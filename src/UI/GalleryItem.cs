@@ -46,7 +46,7 @@ namespace SensiSync.UI
                         return Style.Hint != null && Style.Motif != Motif.None
                             ? char.ToUpper(Style.Hint[0]) + Style.Hint.Substring(1)
                             : Style.Hint != null ? "Estilo " + Style.Hint
-                            : Style.Theme == ThemeMode.None ? "Personalizável" : "Tema animado";
+                            : Style.Theme == CursorTheme.None ? "Personalizável" : "Tema animado";
                     return Scheme.IsSystem ? "Windows" : "Instalado";
                 }
                 return "um estilo por ponteiro";
