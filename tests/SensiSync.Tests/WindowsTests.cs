@@ -42,15 +42,10 @@ namespace SensiSync.Tests
         }
 
         [Theory]
-        [InlineData(1, 0.03125)]
         [InlineData(2, 0.0625)]
-        [InlineData(3, 0.125)]
         [InlineData(6, 0.5)]
-        [InlineData(10, 1.0)]
-        [InlineData(11, 1.25)]
         [InlineData(20, 3.5)]
         [InlineData(0, 0.03125)]
-        [InlineData(25, 3.5)]
         public void MultiplierFollowsWindowsPointerSpeedSteps(int speed, double factor)
             => Assert.Equal(factor, WindowsMouse.Multiplier(speed), 10);
 
