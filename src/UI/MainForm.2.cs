@@ -115,6 +115,7 @@ internal sealed class MainForm : Form
             // the stored id unchanged.
             if (accountDrop.SelectedTag is SteamAccount acc) settings.AccountId = acc.AccountId;
             ReadCs2();
+            ScanGames();
             Recompute();
         };
         readBtn.Click += (_, _) => { ReadCs2(); Recompute(); };
