@@ -11,39 +11,43 @@ namespace SensiSync.Tests
 {
     /// <summary>
     /// The pointer art, the .cur/.ani pack and the registry scheme (P1–P7). Files go to a temporary
-    /// folder that is also LocalAppData ($XDG_DATA_HOME); the two registry keys the pointer page
-    /// writes in Mono's registry are put back as they were.
+    /// folder that is also LocalAppData ($XDG_DATA_HOME); the registry keys the pointer page writes
+    /// in Mono's registry, and the system schemes in its machine registry, are put back as they were.
     /// </summary>
     public sealed class CursorTests : IDisposable
     {
-        const string CursorsKey = @"Control Panel\Cursors", AccessibilityKey = @"Software\Microsoft\Accessibility";
+        const string CursorsKey = @"Control Panel\Cursors", AccessibilityKey = @"Software\Microsoft\Accessibility",
+            UserSchemesKey = CursorsKey + @"\Schemes", SystemSchemesKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Control Panel\Cursors\Schemes";
         readonly string root = Path.Combine(Path.GetTempPath(), "sensisync-cursor-" + Guid.NewGuid().ToString("N"));
         readonly string previousData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        readonly Dictionary<string, List<(string Name, RegistryValueKind Kind, object Value)>> savedKeys = new();
-        readonly List<string> missingKeys = new();
+        readonly Dictionary<(RegistryKey Hive, string Path), List<(string Name, RegistryValueKind Kind, object Value)>> savedKeys = new();
+        readonly List<(RegistryKey Hive, string Path)> missingKeys = new();
 
         public CursorTests()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "local"));
-            foreach (var path in new[] { CursorsKey, AccessibilityKey })
+            foreach (var (hive, path) in new[] { (Registry.CurrentUser, CursorsKey), (Registry.CurrentUser, UserSchemesKey),
+                                                 (Registry.CurrentUser, AccessibilityKey), (Registry.LocalMachine, SystemSchemesKey) })
             {
                 // A key that is not there is deleted at the end from its first missing parent on.
-                string missing = null;
-                for (var p = path; p != null; p = p.Contains('\\') ? p.Substring(0, p.LastIndexOf('\\')) : null)
-                    using (var key = Registry.CurrentUser.OpenSubKey(p))
+                string missing = null, top = path.Split('\\')[0];
+                for (var p = path; p != top; p = p.Substring(0, p.LastIndexOf('\\')))
+                    using (var key = hive.OpenSubKey(p))
                         if (key == null) missing = p;
-                if (missing != null) { missingKeys.Add(missing); continue; }
-                using (var key = Registry.CurrentUser.OpenSubKey(path))
-                    savedKeys[path] = key.GetValueNames().Select(n => (n, key.GetValueKind(n),
+                // The top key is looked up by name: Mono creates "Software" when it is opened.
+                if (!hive.GetSubKeyNames().Contains(top, StringComparer.OrdinalIgnoreCase)) missing = top;
+                if (missing != null) { missingKeys.Add((hive, missing)); continue; }
+                using (var key = hive.OpenSubKey(path))
+                    savedKeys[(hive, path)] = key.GetValueNames().Select(n => (n, key.GetValueKind(n),
                         key.GetValue(n, null, RegistryValueOptions.DoNotExpandEnvironmentNames))).ToList();
             }
         }
 
         public void Dispose()
         {
-            foreach (var missing in missingKeys) Registry.CurrentUser.DeleteSubKeyTree(missing, false);
+            foreach (var (hive, missing) in missingKeys) hive.DeleteSubKeyTree(missing, false);
             foreach (var saved in savedKeys)
-                using (var key = Registry.CurrentUser.CreateSubKey(saved.Key))
+                using (var key = saved.Key.Hive.CreateSubKey(saved.Key.Path))
                 {
                     foreach (var name in key.GetValueNames()) key.DeleteValue(name, false);
                     foreach (var (name, kind, value) in saved.Value) key.SetValue(name, value, kind);
@@ -158,6 +162,32 @@ namespace SensiSync.Tests
             }
             Assert.Equal(2, CursorSchemes.SizeStep());
             Assert.Equal("Windows Default", CursorSchemes.ActiveName());
+        }
+
+        [Fact]
+        public void InstalledListsSystemSchemesFirstAndWindowsDefaultAppliesTheSystemOne()
+        {
+            const string arrow = @"C:\Windows\Cursors\aero_arrow.cur", help = @"C:\Windows\Cursors\aero_helpsel.cur";
+            foreach (var (hive, path) in new[] { (Registry.LocalMachine, SystemSchemesKey), (Registry.CurrentUser, UserSchemesKey) })
+                using (var key = hive.CreateSubKey(path))
+                    foreach (var name in key.GetValueNames()) key.DeleteValue(name, false);
+            using (var key = Registry.LocalMachine.CreateSubKey(SystemSchemesKey))
+            {
+                key.SetValue("Magnified", @"C:\Windows\Cursors\arrow_rm.cur", RegistryValueKind.ExpandString);
+                key.SetValue("Windows Default", arrow + "," + help, RegistryValueKind.ExpandString);
+            }
+            CursorSchemes.Register("Aero", new[] { @"C:\Temas\aero.cur" });
+            CursorSchemes.Register(CursorSchemes.OwnSchemeName, new[] { @"C:\Temas\nosso.cur" });
+            CursorSchemes.Register("Vazio", new[] { "", "" });
+
+            // "Windows Default" leads the system schemes although "Ampliado" sorts before it.
+            Assert.Equal(new[] { "Windows Default", "Magnified", "Aero" }, CursorSchemes.Installed().Select(s => s.Name));
+
+            CursorSchemes.ApplyWindowsDefault();
+            Assert.Equal("Windows Default", CursorSchemes.ActiveName());
+            Assert.Equal(new[] { arrow, help }.Concat(Enumerable.Repeat("", 15)), CursorSchemes.CurrentPaths());
+            using (var key = Registry.CurrentUser.OpenSubKey(CursorsKey))
+                Assert.Equal(2, key.GetValue("Scheme Source"));
         }
 
         static byte[] Cur(params int[] sizes)

@@ -10,8 +10,8 @@ namespace SensiSync.Tests
 {
     /// <summary>
     /// The code that calls Windows itself (S9's pointer speed, P4's check that Windows loads every
-    /// pointer file), run here through the user32/kernel32 stand-ins of stubs/ that the build puts
-    /// beside the tests.
+    /// pointer file, P8's pointer effects), run here through the user32/kernel32 stand-ins of
+    /// stubs/ that the build puts beside the tests.
     /// </summary>
     public sealed class WindowsTests : IDisposable
     {
@@ -48,6 +48,20 @@ namespace SensiSync.Tests
         [InlineData(0, 0.03125)]
         public void MultiplierFollowsWindowsPointerSpeedSteps(int speed, double factor)
             => Assert.Equal(factor, WindowsMouse.Multiplier(speed), 10);
+
+        [Fact]
+        public void PointerEffectsReadBackWhatWasSet()
+        {
+            // Trails and wheel lines go in uiParam, the sonar switch in pvParam.
+            PointerEffects.SetTrails(5);
+            PointerEffects.SetWheelLines(7);
+            PointerEffects.Set(PointerEffect.Sonar, true);
+            var read = PointerEffects.Read();
+            Assert.Equal((5, 7, true), (read.Trails, read.WheelLines, read.Sonar));
+
+            PointerEffects.Set(PointerEffect.Sonar, false);
+            Assert.False(PointerEffects.Read().Sonar);
+        }
 
         [Fact]
         public void UnloadableNamesOnlyTheFilesWindowsRefuses()
