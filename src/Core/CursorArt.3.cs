@@ -122,6 +122,7 @@ namespace SensiSync.Core
                       // unpainted.
                       outline.AddEllipse(RectangleF.Inflate(r, 0.5f, 0.5f));
                       PathGradientBrush brush = new PathGradientBrush(outline);
+                      outline.Dispose();
                       brush.CenterColor = Hex(0xFFF3B0);
                       brush.SurroundColors = new[] { c };
                       return brush;

@@ -260,7 +260,7 @@ namespace SensiSync.Core
             float scroll = m.F * 0.5F;
             for (float x = -14 - scroll; x < 11; x += 6)
                 m.Stroke(Line(Math.Max(-11, x), 10.7F,
-                    Math.Min(11, x + 3), 10.7F), Hex(0x94A3B8), 0.6F);
+                    Math.Max(-11, Math.Min(11, x + 3)), 10.7F), Hex(0x94A3B8), 0.6F);
             if (m.Large)
                 for (int i = 0; i < 3; i++)
                 {

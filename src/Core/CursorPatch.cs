@@ -199,6 +199,8 @@ internal sealed class CursorSnapshot
     /// </summary>
     public List<(string Name, RegistryValueKind Kind, object Value)> Values { get; } = new();
     public int? AccessibilitySize { get; set; }
+    /// <summary>The style id marked active when the snapshot went on the undo stack.</summary>
+    public string Style { get; set; }
 
     /// <summary>The string values, i.e. the cursor files the values point at.</summary>
     public IEnumerable<string> Files => Values.Where(v => v.Value is string).Select(v => (string)v.Value);

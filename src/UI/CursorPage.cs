@@ -591,6 +591,7 @@ namespace SensiSync.UI
                 if (schemeName == "SensiSync") CursorSchemes.Register(schemeName, @final);
                 CursorSchemes.Apply(schemeName, @final, scope);
                 CursorSchemes.SetSizeStep(step);
+                before.Style = settings.CursorStyle;
                 undo.Push(before);
                 Log.Write("Registro atualizado (HKCU\\Control Panel\\Cursors)");
                 // A Windows scheme stores an empty style id, so no generated item is marked active
@@ -662,7 +663,7 @@ namespace SensiSync.UI
             {
                 // The undo stack is used first. After it is empty, the saved original is offered
                 // with a confirmation. The original is not consumed, so it can be restored again.
-                if (undo.Count > 0) CursorSchemes.Restore(undo.Pop());
+                if (undo.Count > 0) { var last = undo.Pop(); CursorSchemes.Restore(last); settings.CursorStyle = last.Style; }
                 else if (CursorSchemes.HasOriginal)
                 {
                     if (MessageBox.Show(FindForm(), "Voltar ao ponteiro que você usava antes do SensiSync?", "SensiSync", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
@@ -692,6 +693,7 @@ namespace SensiSync.UI
                 CursorSchemes.ApplyWindowsDefault();
                 // The Windows default is reset to size step 1.
                 CursorSchemes.SetSizeStep(1);
+                before.Style = settings.CursorStyle;
                 undo.Push(before);
                 CursorSchemes.Reload();
                 Log.Write("Ponteiro padrão do Windows restaurado");

@@ -403,9 +403,9 @@ namespace SensiSync.UI
                     int col = Math.Min(3, e.X / Math.Max(1, cellW));
                     int row = Math.Min(1, e.Y / Math.Max(1, rowH));
                     int idx = row * 4 + col;
-                    // A release to the left of or above the control gives a negative index, which
+                    // A release to the left of or above the control has a negative X or Y, which
                     // this check rejects.
-                    if (idx >= 0 && idx < Cells.Length) CellClicked?.Invoke(Cells[idx].Role);
+                    if (e.X >= 0 && e.Y >= 0 && idx < Cells.Length) CellClicked?.Invoke(Cells[idx].Role);
                 }
             }
             base.OnMouseUp(e);

@@ -226,7 +226,7 @@ namespace SensiSync.UI
         {
             // Releasing a thumb drag ends here, so a drag that finishes over a row never fires the
             // action or the row menu.
-            if (draggingThumb) { draggingThumb = false; base.OnMouseUp(e); return; }
+            if (draggingThumb) { draggingThumb = false; Invalidate(); base.OnMouseUp(e); return; }
             int row = RowAt(e.Location);
             if (row >= 0)
             {

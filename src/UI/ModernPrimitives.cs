@@ -590,6 +590,12 @@ namespace SensiSync.UI
             button.Enabled = items.Count > 0;
             if (notify) SelectedChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) menu.Dispose();
+            base.Dispose(disposing);
+        }
     }
 
     internal sealed class DarkMenuRenderer : ToolStripProfessionalRenderer

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using SensiSync.Core;
+using SensiSync.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -74,6 +78,28 @@ namespace SensiSync.Tests
             Assert.Equal(0.02, cs2.Yaw);
             Assert.Null(Cs2.Read(ctx.Steam.Accounts().Single(a => a.AccountId == "99")));
             Assert.Null(Cs2.Read(null));
+        }
+
+        [Fact]
+        public void SwitchingTheAccountRescansTheGamesForIt()
+        {
+            Write(Path.Combine(steam, "userdata", "99", "730", "local", "cfg", "cs2_user_convars_0_slot0.vcfg"),
+                "\"config\"\n{\n\t\"convars\"\n\t{\n\t\t\"sensitivity\"\t\t\"2\"\n\t}\n}\n");
+            foreach (var id in new[] { "12", "99" })
+                Write(Path.Combine(steam, "userdata", id, "1422450", "local", "cfg", "user_convars_0_slot0.vcfg"), "\"sensitivity\" \"1\"\n");
+            const BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+            using (var form = new MainForm())
+            {
+                typeof(MainForm).GetMethod("FullScan", own).Invoke(form, null);
+                var drop = (DropButton)typeof(MainForm).GetField("accountDrop", own).GetValue(form);
+                var menu = (ContextMenuStrip)typeof(DropButton).GetField("menu", own).GetValue(drop);
+                var before = (SteamAccount)drop.SelectedTag;
+                menu.Items[menu.Items[0].Text == before.Label ? 1 : 0].PerformClick();
+                var after = (SteamAccount)drop.SelectedTag;
+                var scans = (List<GameScan>)typeof(MainForm).GetField("scans", own).GetValue(form);
+                Assert.NotEqual(before.AccountId, after.AccountId);
+                Assert.StartsWith(after.UserDataDir, scans.Single(s => s.Game.Id == "deadlock").ConfigPath);
+            }
         }
 
         [Fact]
