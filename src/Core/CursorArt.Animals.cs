@@ -7,7 +7,7 @@ namespace SensiSync.Core
     /// <summary>Vector art for the animated cursor pieces.</summary>
     static partial class CursorArt
     {
-        static void DrawPawPrints(Pen2 m)
+        static void DrawPawPrints(MotifPen m)
         {
             // Small cursors get a single paw at full size instead of the trail.
             if (!m.Large) { DrawPaw(m, m.C); return; }
@@ -19,14 +19,14 @@ namespace SensiSync.Core
             for (int i = 0; i < shown; i++)
             {
                 var s = spots[i];
-                var p = new Pen2 { G = m.G, Cx = m.Cx + s.x * m.S, Cy = m.Cy + s.y * m.S, S = m.S * 0.42f, C = m.C, F = m.F };
+                var p = new MotifPen { G = m.G, Cx = m.Cx + s.x * m.S, Cy = m.Cy + s.y * m.S, S = m.S * 0.42f, C = m.C, F = m.F };
                 // The newest print is opaque and earlier ones stay at alpha 170, so the trail
                 // reads from old to new.
                 DrawPaw(p, Color.FromArgb(i == shown - 1 ? 255 : 170, m.C));
             }
         }
 
-        static void DrawCat(Pen2 m)
+        static void DrawCat(MotifPen m)
         {
             var sh = Linear(Mix(m.C, Color.White, 0.25f), Mix(m.C, Color.Black, 0.1f), 90);
             m.Shape(Poly(-8, -1, -6.5f, -10.5f, -1.5f, -5.5f), sh);   // ears
@@ -48,7 +48,7 @@ namespace SensiSync.Core
             }
         }
 
-        static void DrawYarn(Pen2 m)
+        static void DrawYarn(MotifPen m)
         {
             float ang = m.F * 30;
             m.Stroke(Line(5, 6f, 11f, 10f), m.C, 0.6f);               // dangling thread
@@ -63,7 +63,7 @@ namespace SensiSync.Core
             }
         }
 
-        static void DrawDog(Pen2 m)
+        static void DrawDog(MotifPen m)
         {
             var body = Linear(Mix(m.C, Color.White, 0.2f), m.C, 90);
             var ear = Solid(Mix(m.C, Color.Black, 0.35f));
@@ -79,7 +79,7 @@ namespace SensiSync.Core
             m.Dot(Ellipse(0, 6.6f, 1.3f, 1.6f), Hex(0xF472B6));        // tongue
         }
 
-        static void DrawBone(Pen2 m)
+        static void DrawBone(MotifPen m)
         {
             float bob = m.F * 30;
             var ivory = Linear(Hex(0xFAF6EC), Hex(0xD8CFBC), 90);
@@ -96,7 +96,7 @@ namespace SensiSync.Core
                 }
         }
 
-        static void DrawFish(Pen2 m)
+        static void DrawFish(MotifPen m)
         {
             float swim = 16f * Wave(m.F, 2);                          // head faces left
             var fin = Linear(Mix(m.C, Color.White, 0.35f), m.C, 90);
@@ -116,11 +116,11 @@ namespace SensiSync.Core
             }
         }
 
-        static void DrawButterfly(Pen2 m)
+        static void DrawButterfly(MotifPen m)
         {
             // open runs from 0.45 to 1. |cos| repeats every 6 frames: fully open at F 0 and 6,
             // narrowest at F 3 and 9.
-            float open = 0.45f + 0.55f * (float)Math.Abs(Math.Cos(2 * Math.PI * m.F / 12.0));
+            float open = 0.45f + 0.55f * (float)Math.Abs(Math.Cos(2 * Math.PI * m.F / Frames));
             GraphicsPath Flap(GraphicsPath p)
             {
                 // This scales X about the origin after the wing is placed, so the offset from the
@@ -142,7 +142,7 @@ namespace SensiSync.Core
             m.Stroke(Line(0.5f, -6.4f, 2.8f, -10.2f), Ink, 0.4f);
         }
 
-        static void DrawBird(Pen2 m)
+        static void DrawBird(MotifPen m)
         {
             float flap = Wave(m.F, 2);
             var plum = Linear(Mix(m.C, Color.White, 0.3f), m.C, 90);
@@ -155,7 +155,7 @@ namespace SensiSync.Core
             m.Shape(Poly(-3, 0.5f, 3, 0.5f, -1, 0.5f - 7 * flap), Solid(Mix(m.C, Color.Black, 0.2f)));
         }
 
-        static void DrawBee(Pen2 m)
+        static void DrawBee(MotifPen m)
         {
             float bx = 0, by = 0;                                      // bees bob slightly
             // Every part below adds bx/by, so the whole bee moves as one along a 3.2 by 2.2
@@ -174,11 +174,11 @@ namespace SensiSync.Core
             m.Dot(Circle(bx - 7.6f, by - 0.8f, 0.6f), Color.White);    // eye
         }
 
-        static void DrawHeart(Pen2 m)
+        static void DrawHeart(MotifPen m)
         {
             // sin(πF/3) repeats every 6 frames, and the clamp turns its negative half into rest. F
             // 1 and 2 swell to about 1.10, F 0 and 3–5 stay at 1.
-            float beat = 1f + 0.12f * Math.Max(0f, (float)Math.Sin(Math.PI * 4 * m.F / 12.0));
+            float beat = 1f + 0.12f * Math.Max(0f, (float)Math.Sin(Math.PI * 4 * m.F / Frames));
             var pink = Linear(Mix(m.C, Color.White, 0.3f), Mix(m.C, Color.Black, 0.2f), 90);
             // Every part is scaled by the same beat about the origin, so the lobes and point stay
             // joined.
@@ -189,7 +189,7 @@ namespace SensiSync.Core
                 Color.FromArgb(170, 255, 255, 255), true, null);
         }
 
-        static void DrawStar(Pen2 m)
+        static void DrawStar(MotifPen m)
         {
             m.Shape(FivePointStar(10.5f, 4.4f, m.F * 6),
                 Linear(Mix(m.C, Color.White, 0.4f), Mix(m.C, Color.Black, 0.15f), 90), null, 0.7f, m.C);
@@ -197,7 +197,7 @@ namespace SensiSync.Core
             m.Fill(Star(5, -6, 1.2f + 1.4f * Flicker[m.F], 15f), Color.White, true, m.C);
         }
 
-        static void DrawMusic(Pen2 m)
+        static void DrawMusic(MotifPen m)
         {
             // The two notes use separate offsets. Each stem, head and its end of the beam share
             // one, so the beam tilts as they move.
@@ -211,7 +211,7 @@ namespace SensiSync.Core
             m.Shape(Move(Ellipse(0, 0, 3, 2.1f), 4.4f, 3.2f + s2, -20), ink);
         }
 
-        static void DrawCoffee(Pen2 m)
+        static void DrawCoffee(MotifPen m)
         {
             m.Shape(Ellipse(-1f, 9.4f, 10, 2), Solid(Hex(0xE5E7EB)));  // saucer
             m.Shape(Ring(6, 3.2f, 3.6f, 2), Solid(Mix(m.C, Color.Black, 0.1f))); // handle
@@ -229,7 +229,7 @@ namespace SensiSync.Core
             }
         }
 
-        static void DrawClock(Pen2 m)
+        static void DrawClock(MotifPen m)
         {
             m.Shape(Circle(0, 0, 10.5f), Solid(Color.White), m.C, 1.2f);
             // Ticks are 30 degrees apart, so they form one full dial only when Frames is 12. Every
@@ -249,7 +249,7 @@ namespace SensiSync.Core
             m.Dot(Circle(0, 0, 1.1f), Ink);
         }
 
-        static void DrawBulb(Pen2 m)
+        static void DrawBulb(MotifPen m)
         {
             // Small cursors keep glow at 1, so they always get the halo and the rim.
             float glow = 0.5f + 0.5f * (m.Large ? Wave(m.F, 1) : 1f);
@@ -277,7 +277,7 @@ namespace SensiSync.Core
             m.Stroke(f, Hex(0xB45309), 0.5f);
         }
 
-        static void DrawCrown(Pen2 m)
+        static void DrawCrown(MotifPen m)
         {
             var gold = Linear(Hex(0xFDE68A), Hex(0xB45309), 90);
             m.Shape(Poly(-10f, 6f, -10f, -4f, -5f, 1f, 0f, -8f, 5f, 1f, 10f, -4f, 10f, 6f), gold);
@@ -291,7 +291,7 @@ namespace SensiSync.Core
             m.Fill(Star(p.Item1, p.Item2, 2f + Flicker[m.F], 15f), Color.White, true, Hex(0xFDE68A));
         }
 
-        static void DrawDiamond(Pen2 m)
+        static void DrawDiamond(MotifPen m)
         {
             var cut = Linear(Mix(m.C, Color.White, 0.55f), Mix(m.C, Color.Black, 0.2f), 90);
             m.Shape(Poly(-6.5f, -6f, 6.5f, -6f, 10f, -1.5f, 0f, 10f, -10f, -1.5f), cut, null, 0.7f, m.C);

@@ -7,7 +7,7 @@ namespace SensiSync.Core
 {
     internal static partial class CursorArt
     {
-        private static void DrawPresentation(Pen2 m)
+        private static void DrawPresentation(MotifPen m)
         {
             Func<RectangleF, Brush> metal = Solid(Hex(0x78350F));
             // back legs
@@ -39,7 +39,7 @@ namespace SensiSync.Core
                 Math.Max(20, (360 * (m.F + 1)) / Frames)), Mix(m.C, Color.Black, 0.2F));
         }
 
-        private static void DrawPie(Pen2 m)
+        private static void DrawPie(MotifPen m)
         {
             // Large mode grows the pie from 1/8 of its size at F=0 to full at F=7. Small mode is
             // always full.
@@ -78,7 +78,7 @@ namespace SensiSync.Core
             }
         }
 
-        private static void DrawCloud(Pen2 m)
+        private static void DrawCloud(MotifPen m)
         {
             Func<RectangleF, Brush> cloudFill = Solid(Hex(0xF1F5F9));
             m.Shape(Circle(-5, 1.5F, 4.8F), cloudFill, null, 0.7F);
@@ -100,7 +100,7 @@ namespace SensiSync.Core
             }
         }
 
-        private static void DrawLock(Pen2 m)
+        private static void DrawLock(MotifPen m)
         {
             // Shackle height per frame. It drops over frames 3 and 4 and is seated from frame 5.
             // m.F outside 0..11 throws here.
@@ -124,7 +124,7 @@ namespace SensiSync.Core
                     Color.White, true, m.C);
         }
 
-        private static void DrawBuilding(Pen2 m)
+        private static void DrawBuilding(MotifPen m)
         {
             m.Shape(RoundRect(3, -3, 8, 14, 0.6F), Linear(Hex(0x475569), Hex(0x1E293B), 90), null, 0.7F);
             m.Shape(RoundRect(-8, -10, 12, 21, 0.8F), Linear(Hex(0x64748B), Hex(0x1E293B), 90), null, 0.7F);
@@ -154,7 +154,7 @@ namespace SensiSync.Core
             m.Dot(RoundRect(-3.6F, 7.4F, 3.2F, 3.6F, 0.3F), dark);
         }
 
-        private static void DrawChecklist(Pen2 m)
+        private static void DrawChecklist(MotifPen m)
         {
             m.Shape(RoundRect(-8.6F, -9.5F, 17.2F, 20.5F, 1.6F), Linear(Hex(0xC08A4A), Hex(0x8A5A2B), 90), null, 0.7F);
             m.Shape(RoundRect(-3.6F, -11.2F, 7.2F, 3.8F, 1.2F), SteelBrush(), null, 0.7F);
@@ -180,7 +180,7 @@ namespace SensiSync.Core
             }
         }
 
-        private static void DrawContract(Pen2 m)
+        private static void DrawContract(MotifPen m)
         {
             m.Shape(Poly(-8, -11, 4.5F, -11, 8.5F, -7, 8.5F, 10.5F, -8, 10.5F),
                 Solid(Color.White), null, 0.7F);
@@ -217,7 +217,7 @@ namespace SensiSync.Core
             }
         }
 
-        private static void DrawWifi(Pen2 m)
+        private static void DrawWifi(MotifPen m)
         {
             // One arc lights every three frames. Frames 0..2 show none and 9..11 show all three.
             int lit = m.F / 3;
@@ -233,7 +233,7 @@ namespace SensiSync.Core
             }
         }
 
-        private static void DrawChat(Pen2 m)
+        private static void DrawChat(MotifPen m)
         {
             Func<RectangleF, Brush> bubble = Shade(m.C);
             m.Shape(RoundRect(-11, -10, 18, 12.5F, 4.5F), bubble, null, 0.7F);
@@ -253,7 +253,7 @@ namespace SensiSync.Core
             m.Stroke(Line(2.3F, 7, 6.2F, 7), Hex(0xCBD5E1), 0.6F);
         }
 
-        private static void DrawTruck(Pen2 m)
+        private static void DrawTruck(MotifPen m)
         {
             // Dashes repeat every 6 units and scroll left 0.5 per frame. Ends are clamped to the
             // road width of -11..11.
@@ -285,7 +285,7 @@ namespace SensiSync.Core
             }
         }
 
-        private static void DrawSpider(Pen2 m)
+        private static void DrawSpider(MotifPen m)
         {
             Color silk = Color.FromArgb(200, 0x9C, 0xA3, 0xAF);
             PointF c = new PointF(0, -3);
@@ -303,7 +303,7 @@ namespace SensiSync.Core
             }
             // sin² of πF/12 is 0 at F=0 and 1 at F=6, so the body drops from y=-1 to y=6 and
             // climbs back.
-            float t = (float)Math.Pow(Math.Sin(Math.PI * m.F / 12), 2);
+            float t = (float)Math.Pow(Math.Sin(Math.PI * m.F / Frames), 2);
             float bodyCy = -1 + 7 * t;
             // The drop thread ends at the top of the head.
             m.Stroke(Line(0, -11, 0, bodyCy - 3), Color.FromArgb(230, 229, 231, 235), 0.35F);
@@ -332,7 +332,7 @@ namespace SensiSync.Core
             m.Dot(Ellipse(0, bodyCy + 1.4F, 0.8F, 1.2F), Color.FromArgb(150, 0, 0, 0));
         }
 
-        private static void DrawGreenFist(Pen2 m)
+        private static void DrawGreenFist(MotifPen m)
         {
             // The fist rises to -6 by frame 3, slams to 5 at frame 5, then settles back toward
             // rest.
@@ -369,7 +369,7 @@ namespace SensiSync.Core
                 Solid(Mix(m.C, Color.Black, 0.25F)), null, 0.7F);
         }
 
-        private static void DrawWizardHat(Pen2 m)
+        private static void DrawWizardHat(MotifPen m)
         {
             Func<RectangleF, Brush> hat = Shade(m.C);
             m.Shape(Ellipse(0, 6, 10.6F, 2.8F), Solid(Mix(m.C, Color.Black, 0.3F)), null, 0.7F);

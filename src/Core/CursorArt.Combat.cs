@@ -33,7 +33,7 @@ namespace SensiSync.Core
             // Pulsing colored center dot
             float b = 0.5f + 0.5f * (float)Math.Sin(2 * Math.PI * f / Frames);
             // The radius pulses between 1.1s (b = 0) and 1.65s (b = 1).
-            g.Add(Circle(cx, cy, (1.1f + 0.55f * b) * s), Part.Glow, Solid(c), null, null, c);
+            g.Add(Circle(cx, cy, (1.1f + 0.55f * b) * s), Part.Dot, Solid(c), null, null, c);
             g.Hot = new PointF(cx, cy);
         }
 
@@ -137,7 +137,7 @@ namespace SensiSync.Core
             {
                 // t stays in [0,1) and the two rings are half a cycle apart. For example, at f =
                 // 3, t is 0.25 and 0.75, giving radii 2.9 and 6.3.
-                float t = (f / 12f + i * 0.5f) % 1f;
+                float t = (f / (float)Frames + i * 0.5f) % 1f;
                 float r = 1.2f + 6.8f * t;
                 g.Add(Ring(origin.X, origin.Y, r + 0.45f, Math.Max(0.1f, r - 0.45f)), Part.FxBack,
                       Solid(Color.FromArgb((int)(230f * (1f - t)), c)), null, null, c);
@@ -161,8 +161,8 @@ namespace SensiSync.Core
             float sweep = f * 30 - 90;
             // The two wedges cover sweep-55..sweep-25 and sweep-25..sweep, so the brighter one
             // sits directly behind the sweep line.
-            g.Add(Pie(cx, cy, 11.6f * s, sweep - 55f, 30f), Part.Glow, Solid(Color.FromArgb(35, c)));
-            g.Add(Pie(cx, cy, 11.6f * s, sweep - 25f, 25f), Part.Glow, Solid(Color.FromArgb(85, c)));
+            g.Add(Pie(cx, cy, 11.6f * s, sweep - 55f, 30f), Part.Dot, Solid(Color.FromArgb(35, c)));
+            g.Add(Pie(cx, cy, 11.6f * s, sweep - 25f, 25f), Part.Dot, Solid(Color.FromArgb(85, c)));
             double rad = sweep * Math.PI / 180;
             g.Add(Line(cx, cy, cx + (float)Math.Cos(rad) * 11.6f * s, cy + (float)Math.Sin(rad) * 11.6f * s),
                   Part.Line, null, c, 0.7f * s);
@@ -177,7 +177,7 @@ namespace SensiSync.Core
                 float fade = since < 140f ? 1f - since / 140f : 0f;
                 double a = angle * Math.PI / 180;
                 g.Add(Circle(cx + (float)Math.Cos(a) * dist * s, cy + (float)Math.Sin(a) * dist * s, 0.9f * s),
-                      Part.Glow, Solid(Color.FromArgb((int)(40f + 215f * fade), c)), null, null, c);
+                      Part.Dot, Solid(Color.FromArgb((int)(40f + 215f * fade), c)), null, null, c);
             }
             g.Hot = new PointF(cx, cy);
         }
@@ -211,7 +211,7 @@ namespace SensiSync.Core
                   Part.Line, null, Hex(0x3B82F6), 0.6f * s + 0.1f);
             // Alert LED: lit for two frames, dim for two (4-frame loop)
             bool lit = f % 4 < 2;
-            g.Add(Circle(cx + 7.4f * s, cy - 8.4f * s, 1.4f * s), Part.Glow,
+            g.Add(Circle(cx + 7.4f * s, cy - 8.4f * s, 1.4f * s), Part.Dot,
                   Solid(lit ? c : Mix(c, Color.Black, 0.65f)), null, null, lit ? (Color?)c : null);
         }
 

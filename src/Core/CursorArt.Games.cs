@@ -83,7 +83,7 @@ namespace SensiSync.Core
         {
             // The absolute value makes the coin turn twice per 12 frames. It is full width at f =
             // 0 and 6, and edge-on at f = 3 and 9.
-            float thick = (float)Math.Abs(Math.Cos(2 * Math.PI * f / 12));
+            float thick = (float)Math.Abs(Math.Cos(2 * Math.PI * f / Frames));
             // The 0.16 floor keeps the edge-on coin visible as a thin sliver.
             float rx = Math.Max(0.16f, thick) * r;
             g.Add(Ellipse(cx, cy, rx + 0.6f, r + 0.6f), Part.FxBack, Solid(Color.FromArgb(26, 18, 5))).Crisp = true;
@@ -127,7 +127,7 @@ namespace SensiSync.Core
             g.Add(RoundRect(cx - 3.4f * s, ny - 14.4f * s, 6.8f * s, 1.6f * s, 0.6f * s), Part.Shape, glass, ol, th).NoGlow = true;
             g.Add(RoundRect(cx - 2.2f * s, ny - 17.2f * s, 4.4f * s, 3f * s, 0.8f * s), Part.Shape, Linear(Color.FromArgb(192, 138, 85), Color.FromArgb(122, 78, 45), 90f), ol, th).NoGlow = true;
             // liquid surface
-            float waterY = ny - 1.2f * s + 0.6f * s * (float)Math.Sin(2 * Math.PI * f / 12);
+            float waterY = ny - 1.2f * s + 0.6f * s * (float)Math.Sin(2 * Math.PI * f / Frames);
             float lr = nr - 0.8f * s;
             // Asin is negative while the surface is above the bulb centre, so the arc starts above
             // the horizontal and sweeps 180 - 2*halfAngle degrees around the bottom. With s = 1
@@ -146,7 +146,7 @@ namespace SensiSync.Core
                 // The three bubbles are a third of a cycle apart. Each wraps to the bottom when u
                 // reaches 1, rising 14 units while its radius doubles and its alpha falls from 220
                 // to 88.
-                float u = (f / 12f + i / 3f) % 1f;
+                float u = (f / (float)Frames + i / 3f) % 1f;
                 float bx = cx + (i - 1) * 2.6f * s + (float)Math.Sin(u * 6) * 0.6f * s;
                 float by = ny + 5f * s - u * 14f * s;
                 g.Add(Circle(bx, by, (0.6f + 0.6f * u) * s), Part.Fx, Solid(Color.FromArgb((int)(220 * (1f - u * 0.6f)), Mix(c, Color.White, 0.55f))));
@@ -172,7 +172,7 @@ namespace SensiSync.Core
         static void AddAirdrop(Glyph g, Color c, int f)
         {
             Color ol = Color.FromArgb(17, 24, 39);
-            float sway = 9f * (float)Math.Sin(2 * Math.PI * f / 12);
+            float sway = 9f * (float)Math.Sin(2 * Math.PI * f / Frames);
             PointF pivot = new PointF(16f, 2f);
             // Transforms the path in place and returns that same instance. Every part goes through
             // it, so the whole drop swings as one piece, up to ±9° about the pivot above the
@@ -223,7 +223,7 @@ namespace SensiSync.Core
 
         static void AddFlag(Glyph g, float x, float y, float s, int f)
         {
-            float Dy(int col) { return 0.9f * s * (float)Math.Sin(2 * Math.PI * f / 12 + col * 0.9); }
+            float Dy(int col) { return 0.9f * s * (float)Math.Sin(2 * Math.PI * f / Frames + col * 0.9); }
             float cw = 1.9f * s;
             var cloth = new List<PointF>();
             for (int col = 0; col <= 5; col++) cloth.Add(new PointF(x + col * cw, y + Dy(col)));
@@ -261,7 +261,7 @@ namespace SensiSync.Core
             }
             // The dial spans 240° clockwise from 150° to 390°. The needle eases to the end at f =
             // 6 and back. f = 3 gives 270°, pointing straight up.
-            float ang = 150f + 240f * (float)(0.5 - 0.5 * Math.Cos(2 * Math.PI * f / 12));
+            float ang = 150f + 240f * (float)(0.5 - 0.5 * Math.Cos(2 * Math.PI * f / Frames));
             g.Add(Move(Poly(-1.6f, 0f, 0f, -0.75f, 10.2f, 0f, 0f, 0.75f), 16f, 18f, ang, 1f), Part.Shape, Solid(c), ol, 0.4f, c);
             g.Add(Circle(16f, 18f, 1.7f), Part.Shape, Solid(Color.FromArgb(229, 231, 235)), ol, 0.4f).NoGlow = true;
             g.Hot = new PointF(16f, 16f);

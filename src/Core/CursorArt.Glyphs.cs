@@ -385,7 +385,7 @@ namespace SensiSync.Core
                     {
                         // For frames 0..12 this rises to 9 at frame 6 and returns to 0. At the
                         // peak the ball centre is at 13.4 and the shadow half-width is 3.35.
-                        float hop = 9f * (float)Math.Sin(Math.PI * f / 12d);
+                        float hop = 9f * (float)Math.Sin(Math.PI * f / Frames);
                         g.Add(Ellipse(16f, 30.3f, 6.5f - hop * 0.35f, 1.2f), Part.FxBack, Solid(System.Drawing.Color.FromArgb(90, 0, 0, 0)));
                         AddBall(g, 16f, 22.4f - hop, 7.6f, f * 30);
                         g.Hot = new PointF(16f, 16f);

@@ -114,8 +114,8 @@ namespace SensiSync.Core
             var g = new Glyph();
             // Large is true only for Wait, and the draw methods read it to pick their busy
             // animation over the idle pose.
-            Pen2 At(float cx, float cy, float s, bool large) =>
-                new Pen2 { G = g, Cx = cx, Cy = cy, S = s, C = color, F = f, Large = large };
+            MotifPen At(float cx, float cy, float s, bool large) =>
+                new MotifPen { G = g, Cx = cx, Cy = cy, S = s, C = color, F = f, Large = large };
 
             switch (role)
             {
@@ -218,7 +218,7 @@ namespace SensiSync.Core
         }
 
         /// <summary>Dispatch for the badge (arrow, Wait) motifs.</summary>
-        private static void DrawMotif(Motif motif, Pen2 m)
+        private static void DrawMotif(Motif motif, MotifPen m)
         {
             // Motifs not listed draw nothing.
             switch (motif)
@@ -318,7 +318,7 @@ namespace SensiSync.Core
             return Poly(1.5f, -11f, -6.5f, 1.5f, -0.8f, 1.5f, -3f, 11f, 6.5f, -2.5f, 0.8f, -2.5f, 3.5f, -11f);
         }
 
-        private static void DrawLightning(Pen2 m)
+        private static void DrawLightning(MotifPen m)
         {
             // The flash falls on frames 0, 1, 6 and 7.
             bool on = m.F % 6 < 2;
@@ -359,7 +359,7 @@ namespace SensiSync.Core
             return p;
         }
 
-        private static void DrawGears(Pen2 m)
+        private static void DrawGears(MotifPen m)
         {
             var fill = Linear(Hex(0xE5E7EB), Hex(0x6B7280), 45f);
             if (!m.Large)
@@ -387,7 +387,7 @@ namespace SensiSync.Core
         /// holds still; under load the building traces itself one stroke at a
         /// time.
         /// </summary>
-        private static void DrawBlueprint(Pen2 m)
+        private static void DrawBlueprint(MotifPen m)
         {
             m.Shape(RoundRect(-11, -9, 22, 18, 1.5f), Solid(Hex(0x1E3A8A)));
             // Draftsman's grid, faint enough to sit back behind the linework.
@@ -453,7 +453,7 @@ namespace SensiSync.Core
                   Color.FromArgb(110, 0, 0, 0), 0.45f * s);    // a graphite sheen
         }
 
-        private static void DrawRulerAndPencil(Pen2 m)
+        private static void DrawRulerAndPencil(MotifPen m)
         {
             // A ruler: a tick every two units and a longer one every fifth.
             m.Shape(RoundRect(-11, 3.5f, 22, 5.5f, .6f), Solid(Hex(0xFACC15)));
@@ -471,7 +471,7 @@ namespace SensiSync.Core
         }
 
         /// <summary>A dashed ring turning around a cad crosshair.</summary>
-        private static void DrawCadWait(Pen2 m)
+        private static void DrawCadWait(MotifPen m)
         {
             var line = Hex(0x0B0F19);
             for (int i = 0; i < 8; i++)
@@ -495,7 +495,7 @@ namespace SensiSync.Core
         }
 
         /// <summary>An isometric cube: left face, shaded right face and lit top.</summary>
-        private static void IsoBox(Pen2 m, float x, float y, float half, float height, Color color)
+        private static void IsoBox(MotifPen m, float x, float y, float half, float height, Color color)
         {
             // q = half/2 gives a 2:1 isometric slope. (x, y) is the centre of the top face, and
             // the lowest point is y + q + height.
@@ -511,7 +511,7 @@ namespace SensiSync.Core
         /// A BIM model: idle one isometric cube; under load floors stack up
         /// one at a time.
         /// </summary>
-        private static void DrawBim(Pen2 m)
+        private static void DrawBim(MotifPen m)
         {
             if (!m.Large)
             {
@@ -525,7 +525,7 @@ namespace SensiSync.Core
         }
 
         /// <summary>A data-centre rack: four hot-swap bays, each with two LEDs.</summary>
-        private static void DrawRack(Pen2 m)
+        private static void DrawRack(MotifPen m)
         {
             m.Shape(RoundRect(-7, -11, 14, 22, 1.5f), Solid(Hex(0x1F2937)));
             for (int i = 0; i < 4; i++)
@@ -542,7 +542,7 @@ namespace SensiSync.Core
         }
 
         /// <summary>Battery with a charge gauge; a bolt shows on load.</summary>
-        private static void DrawBattery(Pen2 m)
+        private static void DrawBattery(MotifPen m)
         {
             m.Shape(RoundRect(-10, -6, 19, 12, 2f), Solid(Hex(0x111827)), Hex(0xE5E7EB), .8f);
             m.Shape(RoundRect(9, -2.5f, 2.6f, 5, .8f), Solid(Hex(0xE5E7EB)));
@@ -556,7 +556,7 @@ namespace SensiSync.Core
         }
 
         /// <summary>A teardrop; on load a tap drips into a pool and rings expand.</summary>
-        private static void DrawWater(Pen2 m)
+        private static void DrawWater(MotifPen m)
         {
             var fill = Linear(Mix(m.C, Color.White, .45f), m.C, 90f);
             if (!m.Large)

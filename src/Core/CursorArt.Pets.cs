@@ -11,7 +11,7 @@ namespace SensiSync.Core
         // ════════════════════════════════════════════════════════════════
 
         /* ---------------------------------------------------- Sun Corona */
-        private static void DrawSolar(Pen2 m)
+        private static void DrawSolar(MotifPen m)
         {
             // The large variant raises the sun 3.5 units to clear the shape drawn between y 6.5
             // and 11.
@@ -30,7 +30,7 @@ namespace SensiSync.Core
         }
 
         /* -------------------------------------------------------- Hard Hat */
-        private static void DrawHardHat(Pen2 m)
+        private static void DrawHardHat(MotifPen m)
         {
             // The dome and brim share this brush.
             Func<RectangleF, Brush> dome = Linear(Mix(m.C, Color.White, 0.3f), m.C, 90f);
@@ -48,7 +48,7 @@ namespace SensiSync.Core
         }
 
         /* ------------------------------------------------------- Clapper */
-        private static void DrawClapper(Pen2 m)
+        private static void DrawClapper(MotifPen m)
         {
             float[] deg = { -26, -26, -18, -8, 0, 0, -4, -12, -20, -26, -26, -26 };
             float d = m.Large ? deg[m.F] : -18f;
@@ -78,7 +78,7 @@ namespace SensiSync.Core
         }
 
         /* ------------------------------------------------------- Popcorn */
-        private static void DrawPopcorn(Pen2 m)
+        private static void DrawPopcorn(MotifPen m)
         {
             // The kernels are drawn before the tub, so the tub hides their lower halves.
             foreach (var k in new[] { (-4.6f, -1.8f), (-1.6f, -4f), (1.8f, -3.2f), (4.8f, -1.6f), (0f, -0.8f) })
@@ -99,7 +99,7 @@ namespace SensiSync.Core
         }
 
         /* ----------------------------------------------------------- UFO */
-        private static void DrawUfo(Pen2 m)
+        private static void DrawUfo(MotifPen m)
         {
             float bob = 1.2f * Wave(m.F, 1f, 0f);
             if (m.Large)
@@ -121,7 +121,7 @@ namespace SensiSync.Core
         }
 
         /* --------------------------------------------------------- Ghost */
-        private static void DrawGhost(Pen2 m)
+        private static void DrawGhost(MotifPen m)
         {
             float sg = 1.3f * Wave(m.F, 1f, 0f);
             var body = new GraphicsPath();
@@ -181,7 +181,7 @@ namespace SensiSync.Core
             return p;
         }
 
-        private static void DrawHero(Pen2 m)
+        private static void DrawHero(MotifPen m)
         {
             m.Shape(ShieldPath(1f), Linear(Mix(m.C, Color.White, 0.2f), Mix(m.C, Color.Black, 0.3f), 90f),
                 glow: m.C);
@@ -203,9 +203,9 @@ namespace SensiSync.Core
             float flare = 4f + 2.2f * Flicker[f];
             // The flame is turned 90° and sits at x 17.5, the tail end. It is the only part that
             // keeps its glow.
-            g.Add(P(Move(Teardrop(3.6f, flare), 17.5f, 0, 90f)), Part.Glow, Linear(Hex(0xFDE047), Hex(0xF97316), 0f), glow: Hex(0xF97316));
-            g.Add(P(Poly(12f, -3.2f, 16.5f, -7f, 17.5f, -3.2f)), Part.Body, Solid(c), Ink, outlineW).NoGlow = true;
-            g.Add(P(Poly(12f, 3.2f, 16.5f, 7f, 17.5f, 3.2f)), Part.Body, Solid(c), Ink, outlineW).NoGlow = true;
+            g.Add(P(Move(Teardrop(3.6f, flare), 17.5f, 0, 90f)), Part.Dot, Linear(Hex(0xFDE047), Hex(0xF97316), 0f), glow: Hex(0xF97316));
+            g.Add(P(Poly(12f, -3.2f, 16.5f, -7f, 17.5f, -3.2f)), Part.Shape, Solid(c), Ink, outlineW).NoGlow = true;
+            g.Add(P(Poly(12f, 3.2f, 16.5f, 7f, 17.5f, 3.2f)), Part.Shape, Solid(c), Ink, outlineW).NoGlow = true;
             var body = new GraphicsPath();
             body.AddBezier(0f, 0f, 2f, -3.2f, 4f, -3.4f, 6f, -3.4f);
             body.AddLine(6f, -3.4f, 17.5f, -3.2f);
@@ -213,11 +213,11 @@ namespace SensiSync.Core
             body.AddLine(17.5f, 3.2f, 6f, 3.4f);
             body.AddBezier(6f, 3.4f, 4f, 3.4f, 2f, 3.2f, 0f, 0f);
             body.CloseFigure();
-            g.Add(P(body), Part.Body, Linear(Color.White, Hex(0xB6BECB), 90f), Ink, outlineW).NoGlow = true;
-            g.Add(P(Circle(8.5f, 0f, 1.7f)), Part.Body, Solid(Mix(c, Color.White, 0.3f)), Ink, outlineW * 0.8f).NoGlow = true;
+            g.Add(P(body), Part.Shape, Linear(Color.White, Hex(0xB6BECB), 90f), Ink, outlineW).NoGlow = true;
+            g.Add(P(Circle(8.5f, 0f, 1.7f)), Part.Shape, Solid(Mix(c, Color.White, 0.3f)), Ink, outlineW * 0.8f).NoGlow = true;
         }
 
-        private static void DrawOrbit(Pen2 m)
+        private static void DrawOrbit(MotifPen m)
         {
             m.Shape(Circle(0, 0, 6.2f), Linear(Mix(m.C, Color.White, 0.3f), Mix(m.C, Color.Black, 0.3f), 45f));
             m.Stroke(Ellipse(0, 0, 9.5f, 2.6f), Color.FromArgb(210, 255, 255, 255), 0.6f);
@@ -234,7 +234,7 @@ namespace SensiSync.Core
         }
 
         /* ------------------------------------------------- Sheriff Star */
-        private static void DrawSheriff(Pen2 m)
+        private static void DrawSheriff(MotifPen m)
         {
             Func<RectangleF, Brush> gold = Linear(Hex(0xFDE68A), Hex(0xB45309), 45f);
             float rot = m.Large ? m.F * 5f : 0f;
@@ -259,7 +259,7 @@ namespace SensiSync.Core
         }
 
         /* -------------------------------------------------- Shuriken */
-        private static void DrawShuriken(Pen2 m)
+        private static void DrawShuriken(MotifPen m)
         {
             // Four tips (even vertices, 90° apart) turn 30° per frame, so twelve frames make one
             // full turn.
@@ -284,7 +284,7 @@ namespace SensiSync.Core
         }
 
         /* ----------------------------------------------------------- Magnifier */
-        private static void DrawMagnifier(Pen2 m)
+        private static void DrawMagnifier(MotifPen m)
         {
             float wob = m.Large ? 3.5f * Wave(m.F, 1f, 0f) : 0f;
             m.Shape(Move(RoundRect(0, -1.3f, 8f, 2.6f, 1.2f), wob + 3.6f, 2.6f, 45f), Solid(Hex(0x7C2D12)));
@@ -294,7 +294,7 @@ namespace SensiSync.Core
         }
 
         /* ---------------------------------------------------- Skull (base) */
-        private static void SkullShape(Pen2 m, float dx, float dy, float k,
+        private static void SkullShape(MotifPen m, float dx, float dy, float k,
             Func<RectangleF, Brush> bone, Color stroke, Color sockets, Color? eyes, bool chatter)
         {
             // Every skull part goes through the same offset and scale k. Stroke widths are scaled
@@ -318,7 +318,7 @@ namespace SensiSync.Core
                 m.Stroke(T(Line(ty, 5.6f + jaw, ty, 8.8f + jaw)), sockets, 0.45f * k);
         }
 
-        private static void DrawSkull(Pen2 m, bool neon)
+        private static void DrawSkull(MotifPen m, bool neon)
         {
             // The neon skull fills with the same dark colour as its sockets and outlines in the
             // theme colour.
@@ -330,7 +330,7 @@ namespace SensiSync.Core
         }
 
         /* -------------------------------------------- Pirate skull crest */
-        private static void DrawPirate(Pen2 m)
+        private static void DrawPirate(MotifPen m)
         {
             Func<RectangleF, Brush> bone = Linear(Hex(0xFAF6EC), Hex(0xD8CFBC), 90f);
             // Each column's phase is offset by 0.9, so the wave travels across the flag instead of
@@ -372,7 +372,7 @@ namespace SensiSync.Core
         }
 
         /* ------------------------------------------ Calavera · Day of Dead */
-        private static void DrawCalavera(Pen2 m)
+        private static void DrawCalavera(MotifPen m)
         {
             // Null eyes skip the glowing pupils.
             SkullShape(m, 0, 0, 1f, Linear(Color.White, Hex(0xE2DCCF), 90f), Ink, Hex(0x1F1B16),
@@ -396,7 +396,7 @@ namespace SensiSync.Core
         }
 
         /* ------------------------------------------------------ Paw print */
-        private static void DrawPaw(Pen2 m, Color color)
+        private static void DrawPaw(MotifPen m, Color color)
         {
             m.Shape(Ellipse(0, 3f, 6f, 5f), Solid(color));
             foreach (var t in new[] { (-6.2f, -2.6f, 2.2f), (-2.4f, -6.4f, 2.4f), (2.4f, -6.4f, 2.4f), (6.2f, -2.6f, 2.2f) })

@@ -151,27 +151,14 @@ namespace SensiSync.Core
         /// </summary>
         private static readonly string[] PixelArrow = { "O..........", "OO.........", "OWO........", "OWWO.......", "OWWWO......", "OWWWWO.....", "OWWWWWO....", "OWWWWWWO...", "OWWWWWWWO..", "OWWWWWWWWO.", "OWWWWWOOOOO", "OWWOWWO....", "OWO.OWWO...", "OO..OWWO...", "O....OWWO..", ".....OOO..." };
         /// <summary>
-        /// Default stroke colour for Pen2.Shape.
+        /// Default stroke colour for MotifPen.Shape.
         /// </summary>
         private static readonly Color Ink = Hex(0x111318);
-        /// <summary>
-        /// Adds an axis-aligned rectangle, in the same scaled coordinates as fp, as a solid Dot
-        /// part marked Crisp. The part is returned so callers can set further flags.
-        /// </summary>
-        private static GlyphPart fo(float x, float y, float w, float h, Color color, ref cn a) { GraphicsPath path = new GraphicsPath(); path.AddRectangle(new RectangleF(a.cx + x * a.s, a.cy + y * a.s, w * a.s, h * a.s)); GlyphPart added = a.g.Add(path, Part.Dot, Solid(color)); added.Crisp = true; return added; }
-        /// <summary>
-        /// xy holds x,y pairs, each scaled by s and offset by (cx, cy). With cx = cy = 16 and s =
-        /// 2, {0,0, 2,1} becomes (16,16) and (20,18). An odd trailing value is dropped by the
-        /// integer division. The result is an open run of lines and is not closed here.
-        /// </summary>
-        private static GraphicsPath fp(float[] xy, ref cn a) { GraphicsPath path = new GraphicsPath(); PointF[] list = new PointF[xy.Length / 2]; for (int i = 0; i < list.Length; i++) list[i] = new PointF(a.cx + xy[i * 2] * a.s, a.cy + xy[i * 2 + 1] * a.s); path.AddLines(list); return path; }
-        private struct br { public PointF nose; public float angle; public float s; }
-        private struct cm { public float[] swing; public int f; public PointF pivot; }
             /// <summary>
-            /// Only Shape, Dim and Accent parts count as Outlined; Line, Dot, Fill and Overlay parts
+            /// Only Shape, Dim and Accent parts count as Outlined; Line, Dot, FxBack and Fx parts
             /// do not. A null Stroke, Width or Glow means no value was given.
             /// </summary>
-            private sealed class GlyphPart { public GraphicsPath Path; public Part Kind; public Func<RectangleF, Brush> Brush; public Color? Stroke; public float? Width; public Color? Glow; public bool NoGlow; public bool Crisp, ClipToBody; public bool Outlined { get { Part kind = Kind; return kind == Part.Shape || kind == Part.Dim || kind == Part.Accent; } } }
+            private sealed class GlyphPart { public GraphicsPath Path; public Part Kind; public Func<RectangleF, Brush> Brush; public Color? Stroke; public float? Width; public Color? Glow; public bool NoGlow; public bool Crisp, ClipToBody; public bool Outlined { get { return Kind == Part.Shape || Kind == Part.Dim || Kind == Part.Accent; } } }
         /// <summary>
         /// The hotspot defaults to (16, 16) unless a glyph sets its own.
         /// </summary>
@@ -184,12 +171,12 @@ namespace SensiSync.Core
             public GlyphPart Add(GraphicsPath path, Part kind = Part.Shape, Func<RectangleF, Brush> brush = null, Color? stroke = null, float? width = null, Color? glow = null) { GlyphPart part = new GlyphPart { Path = path, Kind = kind, Brush = brush, Stroke = stroke, Width = width, Glow = glow }; Parts.Add(part); return part; }
         }
         private sealed class Palette { public Color Outline, DimFill, DimOutline, Detail, Glow; public Color? Halo; public float OutlineWidth; public Func<RectangleF, Brush> Fill; }
-        private sealed class Pen2 { public Glyph G; public float Cx, Cy, S; public Color C; public int F; public bool Large;
+        private sealed class MotifPen { public Glyph G; public float Cx, Cy, S; public Color C; public int F; public bool Large;
             /// <summary>
             /// There are twelve frames per cycle: frame 0 gives 0, frame 6 gives .5 and frame 11
             /// gives about .917. T never reaches 1, so the last frame does not repeat the first.
             /// </summary>
-            public float T { get { return F / 12f; } }
+            public float T { get { return F / (float)Frames; } }
             /// <summary>
             /// Places a path at the pen's centre, at its scale S and with an optional rotation.
             /// </summary>
@@ -205,10 +192,10 @@ namespace SensiSync.Core
             /// </summary>
             public GlyphPart Shape(GraphicsPath p, Func<RectangleF, Brush> brush, Color? stroke = null, float width = .7f, Color? glow = null) { GlyphPart part = G.Add(At(p), Part.Shape, brush, stroke ?? Ink, W(width), glow); part.NoGlow = glow == null; return part; }
             /// <summary>
-            /// Passing top = true gives an Overlay part. Passing false gives a Fill part, as the
+            /// Passing top = true gives an Fx part. Passing false gives an FxBack part, as the
             /// survival beam uses.
             /// </summary>
-            public void Fill(GraphicsPath p, Color color, bool top = true, Color? glow = null) { G.Add(At(p), top ? Part.Overlay : Part.Fill, Solid(color), glow: glow); }
+            public void Fill(GraphicsPath p, Color color, bool top = true, Color? glow = null) { G.Add(At(p), top ? Part.Fx : Part.FxBack, Solid(color), glow: glow); }
             public void Dot(GraphicsPath p, Color color) { G.Add(At(p), Part.Dot, Solid(color)); }
             /// <summary>
             /// Line parts carry only a stroke colour and width, with no brush.
@@ -219,14 +206,13 @@ namespace SensiSync.Core
         /// The beam strength c is .35 + .65 × Flicker[F], so with the table's .2 to 1 it runs from
         /// .48 to 1. The outer beam alpha is then 62 to 130 and the lens alpha 226 to 255. A
         /// Flicker entry above 1 would push the lens past 255, and Color.FromArgb throws. The two
-        /// beam layers go in as Fill parts rather than Overlay, and the lens glows in the chosen
+        /// beam layers go in as FxBack parts rather than Fx, and the lens glows in the chosen
         /// colour. Each of the six spores starts a sixth of a cycle after the one before: p = (T +
         /// n/6) % 1. A spore climbs 9 units over one cycle, and its alpha 220 × sin(πp) is 0 at p =
         /// 0 and 220 at p = .5, so it fades in and out rather than popping at the wrap. The base x,
         /// 2 + (n × 13) % 9, gives 2, 6, 10, 5, 9, 4 for n = 0..5, and the radius cycles .45, .65,
         /// .85.
         /// </summary>
-        private static void DrawSurvival(Pen2 m) { float c = .35f + .65f * Flicker[m.F]; m.Fill(Poly(-1,-.4f, 11,-7.5f, 11,9.5f, -1,4.4f), Color.FromArgb((int)(130 * c), m.C), top: false); m.Fill(Poly(-1,.6f, 11,-3.5f, 11,5.5f, -1,3.4f), Color.FromArgb((int)(120 * c), Color.White), top: false); m.Shape(RoundRect(-11, .2f, 8.6f, 3.8f, 1.2f), Linear(Hex(0x4b5563), Hex(0x1f2937), 90), null, width: .7f); m.Shape(Poly(-3,-.4f, 0,-1.6f, 0,5.8f, -3,4.6f), SteelBrush()); m.Dot(RoundRect(-8, .7f, 2.4f, 1.1f, .4f), Hex(0xef4444)); m.Fill(Ellipse(.2f, 2.1f, .7f, 3.6f), Color.FromArgb((int)(200 + 55 * c), Hex(0xfff7d6)), top:true, glow:m.C); for (int n = 0; n < 6; n++) { float p = (m.T + n/6f) % 1; m.Fill(Circle(2 + n*13%9 + (float)Math.Sin(2*Math.PI*(p + n*.3)) * 1.2f, 7 - n%3*2.5f - p*9, .45f + n%3*.2f), Color.FromArgb((int)(220 * Math.Sin(Math.PI*p)), Hex(0xbef264))); } }
-        private struct cn { public float cx; public float s; public float cy; public Glyph g; }
+        private static void DrawSurvival(MotifPen m) { float c = .35f + .65f * Flicker[m.F]; m.Fill(Poly(-1,-.4f, 11,-7.5f, 11,9.5f, -1,4.4f), Color.FromArgb((int)(130 * c), m.C), top: false); m.Fill(Poly(-1,.6f, 11,-3.5f, 11,5.5f, -1,3.4f), Color.FromArgb((int)(120 * c), Color.White), top: false); m.Shape(RoundRect(-11, .2f, 8.6f, 3.8f, 1.2f), Linear(Hex(0x4b5563), Hex(0x1f2937), 90), null, width: .7f); m.Shape(Poly(-3,-.4f, 0,-1.6f, 0,5.8f, -3,4.6f), SteelBrush()); m.Dot(RoundRect(-8, .7f, 2.4f, 1.1f, .4f), Hex(0xef4444)); m.Fill(Ellipse(.2f, 2.1f, .7f, 3.6f), Color.FromArgb((int)(200 + 55 * c), Hex(0xfff7d6)), top:true, glow:m.C); for (int n = 0; n < 6; n++) { float p = (m.T + n/6f) % 1; m.Fill(Circle(2 + n*13%9 + (float)Math.Sin(2*Math.PI*(p + n*.3)) * 1.2f, 7 - n%3*2.5f - p*9, .45f + n%3*.2f), Color.FromArgb((int)(220 * Math.Sin(Math.PI*p)), Hex(0xbef264))); } }
     }
 }

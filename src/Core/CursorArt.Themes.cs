@@ -78,7 +78,7 @@ namespace SensiSync.Core
             }
             // The core glows brighter and dimmer once a loop.
             float glow = 0.5f + 0.5f * Wave(f);
-            g.Add(Circle(cx, cy, r * (0.14f + 0.05f * glow)), Part.Glow,
+            g.Add(Circle(cx, cy, r * (0.14f + 0.05f * glow)), Part.Dot,
                   Solid(Color.FromArgb((int)(170 + 85 * glow), Mix(c, Color.White, 0.5f))), null, null, c);
             // The spark goes once round the rim per loop, 30° a frame, with a fading trail.
             for (int k = 3; k >= 0; k--)
@@ -251,13 +251,13 @@ namespace SensiSync.Core
             for (int k = 5; k >= 1; k--)
             {
                 float half = (2.3f - k * 0.36f) * s;
-                g.Add(Sector(cx, cy, R + half, R - half, head - k * 13f, 13.5f), Part.Glow,
+                g.Add(Sector(cx, cy, R + half, R - half, head - k * 13f, 13.5f), Part.Dot,
                       Solid(Color.FromArgb(230 - k * 38, Mix(c, Color.White, 0.15f * (5 - k)))));
             }
             double a = head * Math.PI / 180;
             float hx = cx + (float)Math.Cos(a) * R, hy = cy + (float)Math.Sin(a) * R;
-            g.Add(Circle(hx, hy, 2.4f * s), Part.Glow, Solid(Mix(c, Color.White, 0.35f)), null, null, c);
-            g.Add(Circle(hx, hy, 1.3f * s), Part.Glow, Solid(Color.White));
+            g.Add(Circle(hx, hy, 2.4f * s), Part.Dot, Solid(Mix(c, Color.White, 0.35f)), null, null, c);
+            g.Add(Circle(hx, hy, 1.3f * s), Part.Dot, Solid(Color.White));
             g.Hot = new PointF(cx, cy);
         }
 
@@ -345,7 +345,7 @@ namespace SensiSync.Core
                 g.Add(Poly(cx - 2f * s, baseY - 1f * s, cx + 2f * s, baseY - 1f * s, cx + 8.5f * s, cy + 4f * s, cx - 8.5f * s, cy + 4f * s),
                       Part.FxBack, Linear(Color.FromArgb(40, c), Color.FromArgb(150, c), 270f));
                 g.Add(Ellipse(cx, baseY, 6.5f * s, 1.9f * s), Part.Shape, Linear(Hex(0x64748B), Hex(0x1E293B), 90f), c, 0.5f * s + 0.1f).NoGlow = true;
-                g.Add(Ellipse(cx, baseY - 0.5f * s, 2.4f * s, 0.7f * s), Part.Glow, Solid(Mix(c, Color.White, 0.5f)), null, null, c);
+                g.Add(Ellipse(cx, baseY - 0.5f * s, 2.4f * s, 0.7f * s), Part.Dot, Solid(Mix(c, Color.White, 0.5f)), null, null, c);
             }
             // A quarter turn over twelve frames (7.5° a frame) brings the cube back to itself. The
             // tilt shows the top face.
@@ -376,7 +376,7 @@ namespace SensiSync.Core
                 }
                 if (area <= 0) continue;
                 bool top = i == 2;
-                g.Add(Poly(v[q[0]].X, v[q[0]].Y, v[q[1]].X, v[q[1]].Y, v[q[2]].X, v[q[2]].Y, v[q[3]].X, v[q[3]].Y), Part.Glow,
+                g.Add(Poly(v[q[0]].X, v[q[0]].Y, v[q[1]].X, v[q[1]].Y, v[q[2]].X, v[q[2]].Y, v[q[3]].X, v[q[3]].Y), Part.Dot,
                       Solid(Color.FromArgb(top ? 120 : 80, Mix(c, Color.White, top ? 0.45f : 0.1f))));
             }
             // Edges: the ones running to the far corner are dim, the rest bright.
@@ -392,7 +392,7 @@ namespace SensiSync.Core
                           back ? Color.FromArgb(110, c) : Mix(c, Color.White, 0.25f), (back ? 0.35f : 0.6f) * s + 0.1f);
                 }
             for (int i = 0; i < 8; i++)
-                if (i != far) g.Add(Circle(v[i].X, v[i].Y, 0.55f * s + 0.15f), Part.Glow, Solid(Color.White), null, null, c);
+                if (i != far) g.Add(Circle(v[i].X, v[i].Y, 0.55f * s + 0.15f), Part.Dot, Solid(Color.White), null, null, c);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace SensiSync.Core
 {
     internal static partial class CursorArt
     {
-        static void DrawSpda(Pen2 m)
+        static void DrawSpda(MotifPen m)
         {
             m.Shape(RoundRect(-7.5f, 1f, 15f, 9.5f, 0.8f), Linear(Hex(0xCBD5E1), Hex(0x64748B), 90), null, 0.7f);
             foreach (float sx in new[] { -4.5f, 0f, 4.5f })
@@ -46,7 +46,7 @@ namespace SensiSync.Core
                              Color.FromArgb(200 - i * 70, m.C), 0.45f);
         }
 
-        static void DrawPanel(Pen2 m)
+        static void DrawPanel(MotifPen m)
         {
             m.Shape(RoundRect(-9f, -11f, 18f, 22f, 1.4f), Linear(Hex(0xE5E7EB), Hex(0x9CA3AF), 90), null, 0.7f);
             m.Dot(RoundRect(-7.2f, -8.6f, 14.4f, 17.6f, 0.8f), Hex(0x1F2937));
@@ -66,7 +66,7 @@ namespace SensiSync.Core
             m.Fill(Circle(6.6f, -9.8f, 0.9f), bright ? m.C : Hex(0x374151), true, bright ? m.C : (Color?)null);
         }
 
-        static void DrawMultimeter(Pen2 m)
+        static void DrawMultimeter(MotifPen m)
         {
             m.Shape(RoundRect(-8f, -11f, 16f, 22f, 2.6f), Shade(m.C), null, 0.7f);
             m.Dot(RoundRect(-6.4f, -9.4f, 12.8f, 18.8f, 1.4f), Hex(0x374151));
@@ -93,7 +93,7 @@ namespace SensiSync.Core
             }
         }
 
-        static void DrawTower(Pen2 m)
+        static void DrawTower(MotifPen m)
         {
             // transmission tower
             float Leg(float y) => 1.1f + 4.3f * (y + 10f) / 21f;
@@ -135,7 +135,7 @@ namespace SensiSync.Core
             }
         }
 
-        static void DrawAtom(Pen2 m)
+        static void DrawAtom(MotifPen m)
         {
             Color halo = Mix(m.C, Color.White, 0.25f);
             for (int i = 0; i < 3; i++)
@@ -161,7 +161,7 @@ namespace SensiSync.Core
             }
         }
 
-        static void DrawEqualizer(Pen2 m)
+        static void DrawEqualizer(MotifPen m)
         {
             Color peak = HueShift(m.C, 40);
             for (int i = 0; i < 5; i++)
@@ -178,7 +178,7 @@ namespace SensiSync.Core
             m.Stroke(Line(-11f, 10.8f, 11f, 10.8f), Color.FromArgb(160, m.C), 0.6f);
         }
 
-        static void DrawBubbles(Pen2 m)
+        static void DrawBubbles(MotifPen m)
         {
             Color inner = Mix(m.C, Color.White, 0.35f);
             for (int i = 0; i < 6; i++)
@@ -200,7 +200,7 @@ namespace SensiSync.Core
             }
         }
 
-        static void DrawSnowflake(Pen2 m)
+        static void DrawSnowflake(MotifPen m)
         {
             // The flake has sixfold symmetry, so the 5° per frame spin repeats visually every 12
             // frames.
@@ -222,7 +222,7 @@ namespace SensiSync.Core
                 Color.White, true, m.C);
         }
 
-        static void DrawPortal(Pen2 m)
+        static void DrawPortal(MotifPen m)
         {
             Color spin = HueShift(m.C, 60);
             m.Shape(Circle(0f, 0f, 10.6f), Solid(Hex(0x0B0820)), m.C, 0.9f, m.C);
@@ -250,7 +250,7 @@ namespace SensiSync.Core
             m.Fill(Circle(0f, 0f, 1.8f + 0.7f * (0.5f + 0.5f * Wave(m.F, 2f))), Color.White, true, m.C);
         }
 
-        static void DrawChart(Pen2 m)
+        static void DrawChart(MotifPen m)
         {
             m.Shape(RoundRect(-11f, -10f, 22f, 20f, 2.2f), Linear(Color.White, Hex(0xE2E8F0), 90), null, 0.7f);
             float[] target = { 5.5f, 8.5f, 11f, 14.5f };
@@ -276,7 +276,7 @@ namespace SensiSync.Core
             m.Dot(Poly(9.8f, -11.2f, 5.6f, -10.6f, 9.1f, -7f), Hex(0x111827));
         }
 
-        static void DrawCoin(Pen2 m)
+        static void DrawCoin(MotifPen m)
         {
             double a = 2 * Math.PI * m.T;
             float cs = (float)Math.Cos(a);
@@ -300,7 +300,7 @@ namespace SensiSync.Core
                 m.Fill(Star(5.2f, -5.2f, 2.4f, 15), Color.White, true, Color.White);
         }
 
-        static void DrawBriefcase(Pen2 m)
+        static void DrawBriefcase(MotifPen m)
         {
             var handle = new GraphicsPath(FillMode.Alternate);
             // With FillMode.Alternate, the inner rectangle cuts a hole, so the handle renders as a
@@ -320,7 +320,7 @@ namespace SensiSync.Core
                 m.Fill(Star(-9f + 18f * m.T / 0.6f, -5.6f, 1.9f, m.F * 20), Color.White, true, Hex(0xFDE68A));
         }
 
-        static void DrawMail(Pen2 m)
+        static void DrawMail(MotifPen m)
         {
             float u = m.T;
             // The letter is drawn before the envelope so the envelope body hides its lower part.
@@ -351,7 +351,7 @@ namespace SensiSync.Core
             m.Dot(Move(TextPath("1", 4.6f, 1f), 8.4f, -7.3f, 0, 1), Color.White);
         }
 
-        static void DrawCalendar(Pen2 m)
+        static void DrawCalendar(MotifPen m)
         {
             m.Shape(RoundRect(-10f, -8f, 20f, 18.5f, 2f), Solid(Color.White), null, 0.7f);
             m.Shape(RoundRect(-10f, -8f, 20f, 6f, 2f), Solid(m.C), null, 0.7f);
@@ -380,7 +380,7 @@ namespace SensiSync.Core
             m.Stroke(check, Color.White, 0.45f);
         }
 
-        static void DrawTarget(Pen2 m)
+        static void DrawTarget(MotifPen m)
         {
             m.Shape(Circle(0f, 1f, 10f), Solid(Color.White), null, 0.7f);
             m.Shape(Circle(0f, 1f, 7.6f), Solid(m.C), null, 0.7f);

@@ -106,7 +106,7 @@ internal static class CursorPack
                 {
                     // 12 frames at 4 jiffies each loop every 0.8 s; each frame is a full .cur
                     // holding every layout size.
-                    var frames = Enumerable.Range(0, 12).Select(f => CurBytes(look, role, layout, f)).ToList();
+                    var frames = Enumerable.Range(0, CursorArt.Frames).Select(f => CurBytes(look, role, layout, f)).ToList();
                     File.WriteAllBytes(baseName + ".ani", CursorFiles.Ani(frames, 4,
                         layout.Length == 1 ? layout[0] : 0));
                     // Every attempt overwrites the same .ani; a null result (no check) counts as

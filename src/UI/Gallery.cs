@@ -366,7 +366,7 @@ namespace SensiSync.UI
         {
             Cursor = Cursors.Hand;
             // The timer always runs, but frames only advance while Animated and Visible.
-            timer.Tick += (_, _) => { if (!Animated || !Visible) return; frame = (frame + 1) % 12; Invalidate(); };
+            timer.Tick += (_, _) => { if (!Animated || !Visible) return; frame = (frame + 1) % CursorArt.Frames; Invalidate(); };
             timer.Start();
         }
 
