@@ -161,23 +161,23 @@ internal static class CursorFiles
             if (size < 0 || size > b.Length - pos - 8) break;
             if (tag == "LIST" && size >= 4 && System.Text.Encoding.ASCII.GetString(b, pos + 8, 4) == "fram")
             {
-                int pos2 = pos + 12;
+                int innerPos = pos + 12;
                 int end = pos + 8 + size;
-                while (pos2 + 8 <= end)
+                while (innerPos + 8 <= end)
                 {
-                    string id = System.Text.Encoding.ASCII.GetString(b, pos2, 4);
-                    int size2 = BitConverter.ToInt32(b, pos2 + 4);
-                    if (size2 < 0 || size2 > end - pos2 - 8) break;
+                    string id = System.Text.Encoding.ASCII.GetString(b, innerPos, 4);
+                    int innerSize = BitConverter.ToInt32(b, innerPos + 4);
+                    if (innerSize < 0 || innerSize > end - innerPos - 8) break;
                     // Only icon chunks inside LIST fram are kept, in file order; any sequence or
                     // rate chunk is ignored.
                     if (id == "icon")
                     {
-                        var icon = new byte[size2];
-                        Array.Copy(b, pos2 + 8, icon, 0, size2);
+                        var icon = new byte[innerSize];
+                        Array.Copy(b, innerPos + 8, icon, 0, innerSize);
                         frames.Add(icon);
                     }
                     // Advances past the pad byte of an odd-sized chunk.
-                    pos2 += 8 + size2 + (size2 & 1);
+                    innerPos += 8 + innerSize + (innerSize & 1);
                 }
             }
             pos += 8 + size + (size & 1);
@@ -233,10 +233,10 @@ internal static class CursorFiles
         int w = BitConverter.ToInt32(b, o + 4);
         // The height field counts colour plus mask rows, so it is halved; the sign is dropped and
         // rows are still read bottom-up.
-        int frames = (int)(Math.Abs((long)BitConverter.ToInt32(b, o + 8)) / 2);
+        int h = (int)(Math.Abs((long)BitConverter.ToInt32(b, o + 8)) / 2);
         int bits = BitConverter.ToUInt16(b, o + 14);
         int used = BitConverter.ToInt32(b, o + 32);
-        if (headerSize < 40 || w <= 0 || frames <= 0 || bits < 1 || bits > 32)
+        if (headerSize < 40 || w <= 0 || h <= 0 || bits < 1 || bits > 32)
             throw new InvalidDataException("Arquivo de cursor inválido.");
         // Palette only up to 8 bpp: biClrUsed entries, or 2^bits when that field is 0.
         int colors = bits <= 8 ? (used > 0 ? used : 1 << bits) : 0;
@@ -245,29 +245,29 @@ internal static class CursorFiles
         long pixLong = (long)o + headerSize + (long)colors * 4;
         // Covers the header, palette and colour rows only; mask rows are bounds-checked per read
         // below.
-        if (pixLong > b.Length || pixLong + pixStrideLong * frames > b.Length)
+        if (pixLong > b.Length || pixLong + pixStrideLong * h > b.Length)
             throw new InvalidDataException("Arquivo de cursor inválido.");
-        int pixels = o + headerSize;
+        int palette = o + headerSize;
         int pix = (int)pixLong;
         int pixStride = (int)pixStrideLong;
         // The AND mask follows the colour rows directly.
-        int any = pix + pixStride * frames;
+        int maskStart = pix + pixStride * h;
         int maskStride = (int)((w + 31L) / 32 * 4);
-        var result = new Bitmap(w, frames, PixelFormat.Format32bppArgb);
-        var d = result.LockBits(new Rectangle(0, 0, w, frames), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-        var px = new byte[d.Stride * frames];
+        var result = new Bitmap(w, h, PixelFormat.Format32bppArgb);
+        var d = result.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+        var px = new byte[d.Stride * h];
         bool hasAlpha = false;
-        for (int ry = 0; ry < frames; ry++)
+        for (int ry = 0; ry < h; ry++)
         {
-            int src = pix + (frames - 1 - ry) * pixStride;
-            long mask = any + (long)(frames - 1 - ry) * maskStride;
+            int src = pix + (h - 1 - ry) * pixStride;
+            long mask = maskStart + (long)(h - 1 - ry) * maskStride;
             for (int x = 0; x < w; x++)
             {
                 int dst = ry * d.Stride + x * 4;
                 // A mask byte past the end counts as unset, leaving the pixel opaque.
                 bool andBit = mask + (x >> 3) < b.Length
                     && (b[(int)(mask + (x >> 3))] & (0x80 >> (x & 7))) != 0;
-                byte opacityImpossible = andBit ? (byte)0 : (byte)255;
+                byte maskAlpha = andBit ? (byte)0 : (byte)255;
                 byte red, green, blue, alpha;
                 if (bits == 32)
                 {
@@ -279,7 +279,7 @@ internal static class CursorFiles
                 else if (bits == 24)
                 {
                     blue = b[src + x * 3]; green = b[src + x * 3 + 1]; red = b[src + x * 3 + 2];
-                    px[dst + 3] = opacityImpossible;
+                    px[dst + 3] = maskAlpha;
                 }
                 else
                 {
@@ -288,7 +288,7 @@ internal static class CursorFiles
                     int index = bits == 8 ? b[src + x]
                         : bits == 4 ? (b[src + (x >> 1)] >> ((x & 1) == 0 ? 4 : 0)) & 0xf
                         : (b[src + (x >> 3)] >> (7 - (x & 7))) & 1;
-                    int c = pixels + index * 4;
+                    int c = palette + index * 4;
                     // Palette index beyond the data: the bitmap is unlocked and disposed before
                     // throwing.
                     if (c + 2 >= b.Length)
@@ -303,9 +303,9 @@ internal static class CursorFiles
                     if (andBit && bits == 1 && index == 1)
                     {
                         blue = red = green = 0x80;
-                        opacityImpossible = 255;
+                        maskAlpha = 255;
                     }
-                    px[dst + 3] = opacityImpossible;
+                    px[dst + 3] = maskAlpha;
                 }
                 px[dst + 0] = blue;
                 px[dst + 1] = green;
@@ -316,10 +316,10 @@ internal static class CursorFiles
         // from the AND mask.
         if (bits == 32 && !hasAlpha)
         {
-            for (int ry = 0; ry < frames; ry++)
+            for (int ry = 0; ry < h; ry++)
                 for (int x = 0; x < w; x++)
                 {
-                    long m = any + (long)(frames - 1 - ry) * maskStride;
+                    long m = maskStart + (long)(h - 1 - ry) * maskStride;
                     bool andBit = m + (x >> 3) < b.Length
                         && (b[(int)(m + (x >> 3))] & (0x80 >> (x & 7))) != 0;
                     px[ry * d.Stride + x * 4 + 3] = andBit ? (byte)0 : (byte)255;

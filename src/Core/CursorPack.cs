@@ -56,13 +56,13 @@ internal static class CursorPack
     internal static List<int[]> AniLayouts(int step, float scale = 1)
     {
         var design = PixelsForStep(step);
-        var huge = DrawnPixels(step, scale);
+        var scaled = DrawnPixels(step, scale);
         var classic = new[] { 32, 48, 64 };
         var layouts = new List<int[]>();
         // The classic multi-size set is tried first only when the scaled size fits in 64.
-        if (huge <= 64)
+        if (scaled <= 64)
             layouts.Add(classic);
-        layouts.Add(new[] { huge });
+        layouts.Add(new[] { scaled });
         if (design <= 64)
             layouts.Add(classic);
         layouts.Add(new[] { design });

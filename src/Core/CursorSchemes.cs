@@ -331,11 +331,11 @@ namespace SensiSync.Core
             using (var key = Registry.CurrentUser.CreateSubKey(CursorsKey))
             {
                 // Registry value names are case-insensitive, so the lookup is too.
-                var savedNow = new HashSet<string>(snap.Values.Select(v => v.Name), StringComparer.OrdinalIgnoreCase);
+                var savedNames = new HashSet<string>(snap.Values.Select(v => v.Name), StringComparer.OrdinalIgnoreCase);
                 // Other values missing from the snapshot, such as the scheme name and "Scheme
                 // Source", are left as they are.
                 foreach (var name in key.GetValueNames())
-                    if (!savedNow.Contains(name) && (RoleNames.Contains(name, StringComparer.OrdinalIgnoreCase)
+                    if (!savedNames.Contains(name) && (RoleNames.Contains(name, StringComparer.OrdinalIgnoreCase)
                         || name == "CursorBaseSize"))
                         key.DeleteValue(name, throwOnMissingValue: false);
                 // Each value goes back with its captured kind, so ExpandString paths stay

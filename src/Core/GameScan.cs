@@ -43,7 +43,7 @@ namespace SensiSync.Core
         public string Note { get; set; }
 
         // Arquivos que podem sobrepor o valor do arquivo principal
-        public Func<string, System.Collections.Generic.IEnumerable<string>> Overrides { get; set; }
+        public Func<string, IEnumerable<string>> Overrides { get; set; }
         public Func<ScanContext, bool> DetectInstalled { get; set; }
 
         // Valor que se lê mas não se grava
@@ -226,10 +226,10 @@ namespace SensiSync.Core
                         if (otherValue == null || scan.Current == null || scan.Current.Value <= 0) continue;
                         // Example: a linked value of 2.0, a current value of 1.0 and a new value
                         // of 0.5 give 2.0 × 0.5 / 1.0 = 1.0.
-                        var inCounts = otherValue.Value * value / scan.Current.Value;
+                        var linkedValue = otherValue.Value * value / scan.Current.Value;
                         // Rounded to the step, and never below one step.
-                        if (game.Step > 0) inCounts = Math.Max(game.Step, Math.Round(inCounts / game.Step) * game.Step);
-                        link.Write(ref text, inCounts);
+                        if (game.Step > 0) linkedValue = Math.Max(game.Step, Math.Round(linkedValue / game.Step) * game.Step);
+                        link.Write(ref text, linkedValue);
                     }
                     // The backup is taken just before saving, so every saved file has one.
                     made.Add(Backups.Create(game.Id, game.Name, file));
