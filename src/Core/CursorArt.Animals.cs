@@ -67,10 +67,10 @@ namespace SensiSync.Core
         {
             var body = Linear(Mix(m.C, Color.White, 0.2f), m.C, 90);
             var ear = Solid(Mix(m.C, Color.Black, 0.35f));
-            float bob = m.Large ? 6f * Wave(m.F, 1) : 0;
+            float swing = m.Large ? 6f * Wave(m.F, 1) : 0;
             // The ears rotate by opposite amounts, so they swing symmetrically.
-            m.Shape(Move(Ellipse(0, 0, 2.6f, 5.6f), -7.2f, 0.5f, 18 + bob), ear);
-            m.Shape(Move(Ellipse(0, 0, 2.6f, 5.6f), 7.2f, 0.5f, -18 - bob), ear);
+            m.Shape(Move(Ellipse(0, 0, 2.6f, 5.6f), -7.2f, 0.5f, 18 + swing), ear);
+            m.Shape(Move(Ellipse(0, 0, 2.6f, 5.6f), 7.2f, 0.5f, -18 - swing), ear);
             m.Shape(Ellipse(0, 0.5f, 7.4f, 7), body);
             m.Dot(Ellipse(0, 4, 4, 3), Mix(m.C, Color.White, 0.55f));  // muzzle
             m.Dot(Ellipse(-2.8f, -1f, 1.1f, 1.4f), Ink);
@@ -81,15 +81,15 @@ namespace SensiSync.Core
 
         static void DrawBone(MotifPen m)
         {
-            float bob = m.F * 30;
+            float spin = m.F * 30;
             var ivory = Linear(Hex(0xFAF6EC), Hex(0xD8CFBC), 90);
-            m.Shape(Move(RoundRect(-7, -1.8f, 14, 3.6f, 1.6f), 0, 0, bob), ivory);
+            m.Shape(Move(RoundRect(-7, -1.8f, 14, 3.6f, 1.6f), 0, 0, spin), ivory);
             foreach (float sx in new[] { -1f, 1f })                   // knob ends
                 foreach (float sy in new[] { -1f, 1f })
                 {
-                    // Each knob offset (±7.5, ±1.9) is rotated by bob degrees about the origin. At
-                    // bob = 90 the (7.5, 1.9) knob lands at (-1.9, 7.5).
-                    double a = bob * Math.PI / 180;
+                    // Each knob offset (±7.5, ±1.9) is rotated by spin degrees about the origin. At
+                    // spin = 90 the (7.5, 1.9) knob lands at (-1.9, 7.5).
+                    double a = spin * Math.PI / 180;
                     float x = sx * 7.5f * (float)Math.Cos(a) - sy * 1.9f * (float)Math.Sin(a);
                     float y = sx * 7.5f * (float)Math.Sin(a) + sy * 1.9f * (float)Math.Cos(a);
                     m.Shape(Circle(x, y, 2.6f), ivory);
@@ -162,10 +162,10 @@ namespace SensiSync.Core
             // ellipse at 30 degrees per frame.
             if (m.Large) { double a = m.F * 30 * Math.PI / 180; bx = (float)Math.Cos(a) * 3.2f; by = (float)Math.Sin(a) * 2.2f; }
             // On even frames the wings are drawn taller (2.4 and 2 against 1.4 and 1.2).
-            bool asleep = m.F % 2 == 0;
+            bool tallWings = m.F % 2 == 0;
             var wing = Color.FromArgb(170, 255, 255, 255);
-            m.Fill(Ellipse(bx - 1, by - 5.6f, 3.2f, asleep ? 2.4f : 1.4f), wing, false, null);
-            m.Fill(Ellipse(bx + 2.2f, by - 5.2f, 2.6f, asleep ? 2f : 1.2f), wing, false, null);
+            m.Fill(Ellipse(bx - 1, by - 5.6f, 3.2f, tallWings ? 2.4f : 1.4f), wing, false, null);
+            m.Fill(Ellipse(bx + 2.2f, by - 5.2f, 2.6f, tallWings ? 2f : 1.2f), wing, false, null);
             m.Shape(Poly(bx + 6.4f, by - 0.8f, bx + 9.4f, by, bx + 6.4f, by + 0.8f), Solid(Ink)); // stinger
             m.Shape(Ellipse(bx, by, 6.8f, 4.6f), Solid(Hex(0xFACC15)));
             foreach (float s in new[] { -1.6f, 2f })

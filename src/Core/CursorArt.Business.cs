@@ -64,15 +64,15 @@ namespace SensiSync.Core
                 // Only the first wedge is pushed out, along its mid angle, by 0.6 plus 1.4 times
                 // the rescaled wave.
                 float push = i == 0 ? 0.6F + 1.4F * (0.5F + 0.5F * Wave(m.F, 1)) : 0;
-                double am = (start + sweep / 2) * Math.PI / 180;
+                double midRad = (start + sweep / 2) * Math.PI / 180;
                 m.Shape(Move(Pie(0, 0, 10, start, sweep),
-                    (float)Math.Cos(am) * push, (float)Math.Sin(am) * push, 0, 1),
+                    (float)Math.Cos(midRad) * push, (float)Math.Sin(midRad) * push, 0, 1),
                     Solid(col), null, 0.7F);
-                double as_ = start * Math.PI / 180;
+                double startRad = start * Math.PI / 180;
                 // The pushed wedge is already set apart by its gap, so only the others get a white
                 // seam at their start edge.
                 if (push == 0)
-                    m.Stroke(Line(0, 0, (float)(Math.Cos(as_) * 10), (float)(Math.Sin(as_) * 10)),
+                    m.Stroke(Line(0, 0, (float)(Math.Cos(startRad) * 10), (float)(Math.Sin(startRad) * 10)),
                         Color.White, 0.45F);
                 start += sweep;
             }

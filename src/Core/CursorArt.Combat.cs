@@ -17,18 +17,18 @@ namespace SensiSync.Core
             g.Add(Circle(cx, cy, 12.2f * s),
                   Part.FxBack, Solid(Color.FromArgb(34, 20, 40, 60)));
             g.Add(Ring(cx, cy, 13.2f * s, 12f * s), Part.Shape,
-                  Solid(hudLine), new Color?(Color.FromArgb(220, 255, 255, 255)),
+                  Solid(hudLine), Color.FromArgb(220, 255, 255, 255),
                   0.45f).NoGlow = true;
             // Four finder ticks (N/E/S/W) hugging the rim
             for (int t = 0; t < 360; t += 90)
             {
                 g.Add(Move(RoundRect(7.6f, -1f, 4.8f, 2f, 0.3f), cx, cy, t, s), Part.Shape,
-                      Solid(hudLine), new Color?(Color.FromArgb(220, 255, 255, 255)), 0.45f).NoGlow = true;
+                      Solid(hudLine), Color.FromArgb(220, 255, 255, 255), 0.45f).NoGlow = true;
                 g.Add(Move(RoundRect(2.3f, -0.35f, 5.4f, 0.7f, 0.2f), cx, cy, t, s), Part.Shape,
-                      Solid(hudLine), new Color?(Color.FromArgb(220, 255, 255, 255)), 0.3f).NoGlow = true;
+                      Solid(hudLine), Color.FromArgb(220, 255, 255, 255), 0.3f).NoGlow = true;
                 foreach (float m in new[] { 4.2f, 6.1f })
                     g.Add(Move(Circle(m, 0f, 0.55f), cx, cy, t, s), Part.Shape,
-                          Solid(hudLine), new Color?(Color.FromArgb(220, 255, 255, 255)), 0.3f).NoGlow = true;
+                          Solid(hudLine), Color.FromArgb(220, 255, 255, 255), 0.3f).NoGlow = true;
             }
             // Pulsing colored center dot
             float b = 0.5f + 0.5f * (float)Math.Sin(2 * Math.PI * f / Frames);

@@ -58,10 +58,10 @@ namespace SensiSync.Core
                     // The ring radius grows by 2.5 units per frame after frame 10, so the
                     // fragments fly outward.
                     float rr = (10.5f + extra * 2.5f) * s, sz = 2f * s;
-                    var fp = new GraphicsPath(); fp.AddRectangle(new RectangleF(cx + (float)Math.Cos(a) * rr - sz / 2, cy + (float)Math.Sin(a) * rr - sz / 2, sz, sz));
+                    var fragment = new GraphicsPath(); fragment.AddRectangle(new RectangleF(cx + (float)Math.Cos(a) * rr - sz / 2, cy + (float)Math.Sin(a) * rr - sz / 2, sz, sz));
                     // With extra 0, 1 or 2 the alpha is 230, 140 or 50. From f = 13 it drops below
                     // zero, which Color.FromArgb rejects.
-                    g.Add(fp, Part.Dot, Solid(Color.FromArgb(230 - extra * 90, i % 2 == 0 ? c : Color.FromArgb(139, 90, 43)))).Crisp = true;
+                    g.Add(fragment, Part.Dot, Solid(Color.FromArgb(230 - extra * 90, i % 2 == 0 ? c : Color.FromArgb(139, 90, 43)))).Crisp = true;
                 }
             }
         }

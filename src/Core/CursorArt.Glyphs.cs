@@ -7,7 +7,7 @@ namespace SensiSync.Core
 {
     internal static partial class CursorArt
     {
-        static System.Drawing.Color HueShift(System.Drawing.Color c, float degrees)
+        static Color HueShift(Color c, float degrees)
         {
             float hue = (c.GetHue() + degrees) % 360f;
             // Saturation and lightness are clamped so that dull, very dark or very light inputs
@@ -31,7 +31,7 @@ namespace SensiSync.Core
             };
             // Red samples one third ahead of the hue and blue one third behind. The input alpha is
             // not carried over, so the colour is always opaque.
-            return System.Drawing.Color.FromArgb((int)(channel(hue / 360f + 1f / 3f) * 255), (int)(channel(hue / 360f) * 255), (int)(channel(hue / 360f - 1f / 3f) * 255));
+            return Color.FromArgb((int)(channel(hue / 360f + 1f / 3f) * 255), (int)(channel(hue / 360f) * 255), (int)(channel(hue / 360f - 1f / 3f) * 255));
         }
 
         /// <summary>
@@ -39,33 +39,33 @@ namespace SensiSync.Core
         /// dropped, so the result is opaque. Channels truncate, so mixing R 0 and R 255 at t 0.5
         /// gives 127.
         /// </summary>
-        static System.Drawing.Color Mix(System.Drawing.Color a, System.Drawing.Color b, float t)
+        static Color Mix(Color a, Color b, float t)
         {
-            return System.Drawing.Color.FromArgb(
+            return Color.FromArgb(
                 (int)(a.R + (b.R - a.R) * t),
                 (int)(a.G + (b.G - a.G) * t),
                 (int)(a.B + (b.B - a.B) * t));
         }
 
-        static Func<RectangleF, Brush> Solid(System.Drawing.Color c)
+        static Func<RectangleF, Brush> Solid(Color c)
         {
             // Each call creates a new brush for the given bounds.
-            return (r) => (Brush)new SolidBrush(c);
+            return (r) => new SolidBrush(c);
         }
 
-        static Func<RectangleF, Brush> Linear(System.Drawing.Color a, System.Drawing.Color b, float angle)
+        static Func<RectangleF, Brush> Linear(Color a, Color b, float angle)
         {
             // The half-unit margin on each side keeps a zero-width or zero-height bounds from
             // making the constructor throw. It also keeps edge pixels inside the gradient instead
             // of its tiled repeat.
-            return (r) => (Brush)new LinearGradientBrush(RectangleF.Inflate(r, 0.5f, 0.5f), a, b, angle);
+            return (r) => new LinearGradientBrush(RectangleF.Inflate(r, 0.5f, 0.5f), a, b, angle);
         }
 
-        static Func<RectangleF, Brush> Stops(float angle, params System.ValueTuple<float, System.Drawing.Color>[] stops)
+        static Func<RectangleF, Brush> Stops(float angle, params (float, Color)[] stops)
         {
             return (r) =>
             {
-                System.Drawing.Color[] colors = stops.Select((s) => s.Item2).ToArray();
+                Color[] colors = stops.Select((s) => s.Item2).ToArray();
                 float[] positions = stops.Select((s) => s.Item1).ToArray();
                 LinearGradientBrush brush = new LinearGradientBrush(RectangleF.Inflate(r, 0.5f, 0.5f), colors[0], colors[colors.Length - 1], angle);
                 // GDI+ rejects the blend unless there are at least two stops and colours and
@@ -73,7 +73,7 @@ namespace SensiSync.Core
                 // exactly 1. The two constructor colours are replaced here, and an empty stops
                 // list fails earlier at colors[0].
                 brush.InterpolationColors = new ColorBlend { Colors = colors, Positions = positions };
-                return (Brush)brush;
+                return brush;
             };
         }
 
@@ -169,7 +169,7 @@ namespace SensiSync.Core
             return g;
         }
 
-        static GlyphPart AddArrow(Glyph g, ArrowShape shape, float cx = 3f, float cy = 2.5f)
+        static GlyphPart AddArrow(Glyph g, ArrowShape shape, float tipX = 3f, float tipY = 2.5f)
         {
             GraphicsPath path;
             switch (shape)
@@ -185,8 +185,8 @@ namespace SensiSync.Core
             }
             // Every arrow path has its tip at the local origin, so the offset that places the path
             // is also the hotspot.
-            g.Hot = new PointF(cx, cy);
-            return g.Add(Move(path, cx, cy, 0f, 1f), Part.Shape);
+            g.Hot = new PointF(tipX, tipY);
+            return g.Add(Move(path, tipX, tipY, 0f, 1f), Part.Shape);
         }
 
         static void AddQuestionMark(Glyph g)
@@ -201,15 +201,15 @@ namespace SensiSync.Core
             }
         }
 
-        static System.Drawing.FontFamily QuestionFont()
+        static FontFamily QuestionFont()
         {
             // The family is created once and then reused. The FontFamily constructor throws
             // ArgumentException when the font is not installed, which selects the generic
             // sans-serif.
             if (questionFont == null)
             {
-                try { questionFont = new System.Drawing.FontFamily("Segoe UI"); }
-                catch (ArgumentException) { questionFont = System.Drawing.FontFamily.GenericSansSerif; }
+                try { questionFont = new FontFamily("Segoe UI"); }
+                catch (ArgumentException) { questionFont = FontFamily.GenericSansSerif; }
             }
             return questionFont;
         }
@@ -242,7 +242,7 @@ namespace SensiSync.Core
             // A motif overrides the theme completely; the theme switch below is never reached.
             if (look.Style.Motif != Motif.None) return MotifGlyph(look, role, f);
 
-            System.Drawing.Color c = look.Color;
+            Color c = look.Color;
             Glyph g = new Glyph();
             switch (look.Style.Theme)
             {
@@ -292,7 +292,7 @@ namespace SensiSync.Core
                     {
                         GlyphPart p = AddArrow(g, ArrowShape.Sharp);
                         p.Brush = Linear(Hex(0x4B5260), Hex(0x1C1F25), 60f);
-                        p.Stroke = System.Drawing.Color.White;
+                        p.Stroke = Color.White;
                         AddScope(g, 23.5f, 23.5f, 0.4f, c, f);
                         // This is reassigned after the badge so that the arrow tip stays the
                         // hotspot whatever the helpers above set.
@@ -314,7 +314,7 @@ namespace SensiSync.Core
                     if (role == CursorRole.Arrow || role == CursorRole.AppStarting)
                     {
                         GlyphPart p = AddArrow(g, ArrowShape.Sharp);
-                        p.Brush = Linear(Hex(0x4B5260), Hex(0x1C1F25), 60f); p.Stroke = System.Drawing.Color.White; p.NoGlow = true;
+                        p.Brush = Linear(Hex(0x4B5260), Hex(0x1C1F25), 60f); p.Stroke = Color.White; p.NoGlow = true;
                         if (look.Badge)
                         {
                             AddC4(g, 23.5f, 24.5f, 0.42f, c, f);
@@ -333,7 +333,7 @@ namespace SensiSync.Core
                 case CursorTheme.Arcade:
                     if (role == CursorRole.Arrow || role == CursorRole.AppStarting)
                     {
-                        AddSprite(g, PixelArrow, 2f, 0f, 2f, ('O', Hex(0x0A0A0A)), ('W', System.Drawing.Color.White));
+                        AddSprite(g, PixelArrow, 2f, 0f, 2f, ('O', Hex(0x0A0A0A)), ('W', Color.White));
                         if (look.Badge)
                         {
                             AddCoin(g, 25f, 25f, 5f, c, f);
@@ -374,7 +374,7 @@ namespace SensiSync.Core
                             float hop = 4.2f * (float)Math.Abs(Math.Sin(Math.PI * f / 6d));
                             // A translucent black ellipse under the ball serves as its shadow and
                             // shrinks as the ball rises.
-                            g.Add(Ellipse(24f, 30.4f, 3.2f - hop * 0.3f, 0.8f), Part.FxBack, Solid(System.Drawing.Color.FromArgb(90, 0, 0, 0)));
+                            g.Add(Ellipse(24f, 30.4f, 3.2f - hop * 0.3f, 0.8f), Part.FxBack, Solid(Color.FromArgb(90, 0, 0, 0)));
                             AddBall(g, 24f, 26.2f - hop, 3.7f, f * 30);
                         }
                         else NoBadge(g, role, f);
@@ -386,7 +386,7 @@ namespace SensiSync.Core
                         // For frames 0..12 this rises to 9 at frame 6 and returns to 0. At the
                         // peak the ball centre is at 13.4 and the shadow half-width is 3.35.
                         float hop = 9f * (float)Math.Sin(Math.PI * f / Frames);
-                        g.Add(Ellipse(16f, 30.3f, 6.5f - hop * 0.35f, 1.2f), Part.FxBack, Solid(System.Drawing.Color.FromArgb(90, 0, 0, 0)));
+                        g.Add(Ellipse(16f, 30.3f, 6.5f - hop * 0.35f, 1.2f), Part.FxBack, Solid(Color.FromArgb(90, 0, 0, 0)));
                         AddBall(g, 16f, 22.4f - hop, 7.6f, f * 30);
                         g.Hot = new PointF(16f, 16f);
                         return g;

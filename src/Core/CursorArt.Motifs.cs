@@ -533,11 +533,11 @@ namespace SensiSync.Core
                 m.Shape(RoundRect(-5.5f, -9 + i * 5, 11, 3.8f, .6f), Solid(Hex(0x374151)), Hex(0x0B0F19), .35f);
                 m.Stroke(Line(-4.3f, -7.1f + i * 5, -0.8f, -7.1f + i * 5), Hex(0x111827), .5f);
                 // The green LED and the one in the selected colour blink in turn.
-                bool green = (i + m.F) % 4 != 0, amber = (m.F + i * 3) % 6 < 3;
+                bool green = (i + m.F) % 4 != 0, accentLit = (m.F + i * 3) % 6 < 3;
                 m.Fill(Circle(1.6f, -7.1f + i * 5, .75f), green ? Hex(0x22C55E) : Hex(0x14532D), true,
                        green ? Hex(0x22C55E) : (Color?)null);
-                m.Fill(Circle(3.6f, -7.1f + i * 5, .75f), amber ? m.C : Mix(m.C, Color.Black, .6f), true,
-                       amber ? m.C : (Color?)null);
+                m.Fill(Circle(3.6f, -7.1f + i * 5, .75f), accentLit ? m.C : Mix(m.C, Color.Black, .6f), true,
+                       accentLit ? m.C : (Color?)null);
             }
         }
 
@@ -573,8 +573,8 @@ namespace SensiSync.Core
             {
                 // The drop falls from y -3.5 at frame 0 to 8.5 at frame 8, under the spout centre
                 // at x -2.7. Its round end reaches 2.2 lower, into the pool at 9.6.
-                float amt = -3.5f + 12f * (m.F / 8f);
-                m.Shape(Move(Teardrop(4.4f, 6.4f), -2.7f, amt), fill);
+                float dropY = -3.5f + 12f * (m.F / 8f);
+                m.Shape(Move(Teardrop(4.4f, 6.4f), -2.7f, dropY), fill);
             }
             else
             {

@@ -93,8 +93,7 @@ namespace SensiSync.Core
             if (!m.Large) return;
             // sin(πT) is 0 at T 0 and T 1 and peaks at T 0.5, where the kernel is 7 units above
             // its rest height.
-            float ph = m.T;
-            m.Shape(Circle(3f, -4f - 7f * (float)Math.Sin(Math.PI * ph), 2.2f), Solid(Hex(0xFFF3C4)),
+            m.Shape(Circle(3f, -4f - 7f * (float)Math.Sin(Math.PI * m.T), 2.2f), Solid(Hex(0xFFF3C4)),
                 Hex(0x8A6A1A), 0.45f);
         }
 
@@ -123,12 +122,12 @@ namespace SensiSync.Core
         /* --------------------------------------------------------- Ghost */
         private static void DrawGhost(MotifPen m)
         {
-            float sg = 1.3f * Wave(m.F, 1f, 0f);
+            float bob = 1.3f * Wave(m.F, 1f, 0f);
             var body = new GraphicsPath();
-            body.AddArc(-7f, -10f + sg, 14f, 14f, 180f, 180f);
+            body.AddArc(-7f, -10f + bob, 14f, 14f, 180f, 180f);
             // The arc's rectangle is centred at y -3, so the arc ends at (7, -3) and the right
             // side continues from that point.
-            body.AddLine(7f, -3f + sg, 7f, 7f + sg);
+            body.AddLine(7f, -3f + bob, 7f, 7f + bob);
             float ph = m.F * 30f;
             for (int i = 0; i < 3; i++)
             {
@@ -138,15 +137,15 @@ namespace SensiSync.Core
                 float hx = 7f - i * (14f / 3f);
                 float tx = hx - 14f / 3f;
                 float dip = 2.4f + 0.8f * (float)Math.Sin((ph + i * 120f) * Math.PI / 180.0);
-                body.AddBezier(hx, 7f + sg, hx - 1.2f, 7f + dip + sg, tx + 1.2f, 7f + dip + sg, tx, 7f + sg);
+                body.AddBezier(hx, 7f + bob, hx - 1.2f, 7f + dip + bob, tx + 1.2f, 7f + dip + bob, tx, 7f + bob);
             }
             body.CloseFigure();
             m.Shape(body, Linear(Color.White, Hex(0xD9DEE8), 90f));
-            m.Dot(Ellipse(-2.6f, -3f + sg, 1.3f, 1.9f), Ink);
-            m.Dot(Ellipse(2.6f, -3f + sg, 1.3f, 1.9f), Ink);
-            m.Dot(Ellipse(0, 1.2f + sg, 1.3f, 1.6f), Ink);
-            m.Fill(Circle(-4.5f, 0.5f + sg, 1.0f), Color.FromArgb(120, m.C));
-            m.Fill(Circle(4.5f, 0.5f + sg, 1.0f), Color.FromArgb(120, m.C));
+            m.Dot(Ellipse(-2.6f, -3f + bob, 1.3f, 1.9f), Ink);
+            m.Dot(Ellipse(2.6f, -3f + bob, 1.3f, 1.9f), Ink);
+            m.Dot(Ellipse(0, 1.2f + bob, 1.3f, 1.6f), Ink);
+            m.Fill(Circle(-4.5f, 0.5f + bob, 1.0f), Color.FromArgb(120, m.C));
+            m.Fill(Circle(4.5f, 0.5f + bob, 1.0f), Color.FromArgb(120, m.C));
         }
 
         /* ---------------------------------------------------------- Hero */
@@ -290,7 +289,7 @@ namespace SensiSync.Core
             m.Shape(Move(RoundRect(0, -1.3f, 8f, 2.6f, 1.2f), wob + 3.6f, 2.6f, 45f), Solid(Hex(0x7C2D12)));
             m.Shape(Circle(wob - 1.5f, -2f, 5.8f), Solid(Color.FromArgb(90, Hex(0xBAE6FD))));
             m.Shape(Ring(wob - 1.5f, -2f, 7.2f, 5.8f), Linear(Mix(m.C, Color.White, 0.3f), m.C, 45f));
-            m.Fill(Star(wob - 3.6f, -4.2f, 1.7f, 0f), Color.FromArgb(220, 255, 255, 255), true, (Color?)null);
+            m.Fill(Star(wob - 3.6f, -4.2f, 1.7f, 0f), Color.FromArgb(220, 255, 255, 255), true, null);
         }
 
         /* ---------------------------------------------------- Skull (base) */
@@ -309,9 +308,9 @@ namespace SensiSync.Core
             if (eyes.HasValue)
             {
                 Color e = eyes.Value;
-                float gl = 0.6f + 0.4f * (0.5f + 0.5f * Wave(m.F, 1f, 0f));
-                m.Fill(T(Circle(-3.3f, -1.8f, 1.1f * gl)), e, true, e);
-                m.Fill(T(Circle(3.3f, -1.8f, 1.1f * gl)), e, true, e);
+                float pulse = 0.6f + 0.4f * (0.5f + 0.5f * Wave(m.F, 1f, 0f));
+                m.Fill(T(Circle(-3.3f, -1.8f, 1.1f * pulse)), e, true, e);
+                m.Fill(T(Circle(3.3f, -1.8f, 1.1f * pulse)), e, true, e);
             }
             m.Dot(T(Poly(0f, 1.2f, -1.3f, 3.4f, 1.3f, 3.4f)), sockets);
             foreach (float ty in new[] { -3f, -1f, 1f, 3f })

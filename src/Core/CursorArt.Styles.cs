@@ -203,7 +203,7 @@ namespace SensiSync.Core
             public void Stroke(GraphicsPath p, Color color, float width) { G.Add(At(p), Part.Line, null, color, W(width)); }
         }
         /// <summary>
-        /// The beam strength c is .35 + .65 × Flicker[F], so with the table's .2 to 1 it runs from
+        /// The beam strength is .35 + .65 × Flicker[F], so with the table's .2 to 1 it runs from
         /// .48 to 1. The outer beam alpha is then 62 to 130 and the lens alpha 226 to 255. A
         /// Flicker entry above 1 would push the lens past 255, and Color.FromArgb throws. The two
         /// beam layers go in as FxBack parts rather than Fx, and the lens glows in the chosen
@@ -213,6 +213,6 @@ namespace SensiSync.Core
         /// 2 + (n × 13) % 9, gives 2, 6, 10, 5, 9, 4 for n = 0..5, and the radius cycles .45, .65,
         /// .85.
         /// </summary>
-        private static void DrawSurvival(MotifPen m) { float c = .35f + .65f * Flicker[m.F]; m.Fill(Poly(-1,-.4f, 11,-7.5f, 11,9.5f, -1,4.4f), Color.FromArgb((int)(130 * c), m.C), top: false); m.Fill(Poly(-1,.6f, 11,-3.5f, 11,5.5f, -1,3.4f), Color.FromArgb((int)(120 * c), Color.White), top: false); m.Shape(RoundRect(-11, .2f, 8.6f, 3.8f, 1.2f), Linear(Hex(0x4b5563), Hex(0x1f2937), 90), null, width: .7f); m.Shape(Poly(-3,-.4f, 0,-1.6f, 0,5.8f, -3,4.6f), SteelBrush()); m.Dot(RoundRect(-8, .7f, 2.4f, 1.1f, .4f), Hex(0xef4444)); m.Fill(Ellipse(.2f, 2.1f, .7f, 3.6f), Color.FromArgb((int)(200 + 55 * c), Hex(0xfff7d6)), top:true, glow:m.C); for (int n = 0; n < 6; n++) { float p = (m.T + n/6f) % 1; m.Fill(Circle(2 + n*13%9 + (float)Math.Sin(2*Math.PI*(p + n*.3)) * 1.2f, 7 - n%3*2.5f - p*9, .45f + n%3*.2f), Color.FromArgb((int)(220 * Math.Sin(Math.PI*p)), Hex(0xbef264))); } }
+        private static void DrawSurvival(MotifPen m) { float beam = .35f + .65f * Flicker[m.F]; m.Fill(Poly(-1,-.4f, 11,-7.5f, 11,9.5f, -1,4.4f), Color.FromArgb((int)(130 * beam), m.C), top: false); m.Fill(Poly(-1,.6f, 11,-3.5f, 11,5.5f, -1,3.4f), Color.FromArgb((int)(120 * beam), Color.White), top: false); m.Shape(RoundRect(-11, .2f, 8.6f, 3.8f, 1.2f), Linear(Hex(0x4b5563), Hex(0x1f2937), 90), null, width: .7f); m.Shape(Poly(-3,-.4f, 0,-1.6f, 0,5.8f, -3,4.6f), SteelBrush()); m.Dot(RoundRect(-8, .7f, 2.4f, 1.1f, .4f), Hex(0xef4444)); m.Fill(Ellipse(.2f, 2.1f, .7f, 3.6f), Color.FromArgb((int)(200 + 55 * beam), Hex(0xfff7d6)), top:true, glow:m.C); for (int n = 0; n < 6; n++) { float p = (m.T + n/6f) % 1; m.Fill(Circle(2 + n*13%9 + (float)Math.Sin(2*Math.PI*(p + n*.3)) * 1.2f, 7 - n%3*2.5f - p*9, .45f + n%3*.2f), Color.FromArgb((int)(220 * Math.Sin(Math.PI*p)), Hex(0xbef264))); } }
     }
 }

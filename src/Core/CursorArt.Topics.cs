@@ -83,8 +83,8 @@ namespace SensiSync.Core
             m.Dot(Circle(0f, 2.4f, 3.2f), Hex(0x6B7280));
             // Integer division makes the needle step 40° every three frames. It rests on the tick
             // marks at -150, -110, -70 and -30.
-            double ang2 = (-150 + 40 * (m.F / 3)) * Math.PI / 180.0;
-            m.Stroke(Line(0f, 2.4f, (float)Math.Cos(ang2) * 2.8f, 2.4f + (float)Math.Sin(ang2) * 2.8f), Color.White, 0.7f);
+            double needleAngle = (-150 + 40 * (m.F / 3)) * Math.PI / 180.0;
+            m.Stroke(Line(0f, 2.4f, (float)Math.Cos(needleAngle) * 2.8f, 2.4f + (float)Math.Sin(needleAngle) * 2.8f), Color.White, 0.7f);
             for (int i = 0; i < 3; i++)
             {
                 float x = -3.6f + i * 3.6f;
@@ -114,7 +114,7 @@ namespace SensiSync.Core
                 m.Dot(RoundRect(ix - 0.45f, iy, 0.9f, 2.2f, 0.3f), Hex(0x93C5FD));
             foreach ((float x0, float y0) in new[] { (-4f, 8.1f), (0.7f, 6.5f) })
             {
-                Func<int, PointF> rc = i =>
+                Func<int, PointF> ropePoint = i =>
                 {
                     double x = x0 + (float)Math.Sin(i / 22.0 * 2 * Math.PI * 1.75 - Math.PI * 0.12);
                     double y = -9.9 + 19.8 * i / 22.0;
@@ -122,15 +122,15 @@ namespace SensiSync.Core
                     return new PointF((float)x, y0 + (float)(x0 < 0 ? x : -x) * (float)n * 0.24f);
                 };
                 var rope = new GraphicsPath();
-                rope.AddLines(Enumerable.Range(0, 23).Select(rc).ToArray());
+                rope.AddLines(Enumerable.Range(0, 23).Select(ropePoint).ToArray());
                 m.Stroke(rope, Hex(0xCBD5E1), 0.4f);
-                float Rb(float v) => rc((int)Math.Round((v + 10) / 20.2 * 22.0)).Y;
+                float RopeY(float v) => ropePoint((int)Math.Round((v + 10) / 20.2 * 22.0)).Y;
                 for (int i = 0; i < 2; i++)
                 {
                     // The two beads on a rope are half a cycle apart. The right rope is offset a
                     // further quarter cycle.
                     float v = -11f + 22f * ((m.T + i * 0.5f + (x0 > -1f ? 0.25f : 0f)) % 1f);
-                    m.Fill(Circle(v, Rb(v), 1.1f), Color.White, true, m.C);
+                    m.Fill(Circle(v, RopeY(v), 1.1f), Color.White, true, m.C);
                 }
             }
         }
@@ -166,10 +166,10 @@ namespace SensiSync.Core
             Color peak = HueShift(m.C, 40);
             for (int i = 0; i < 5; i++)
             {
-                float base_ = i % 2 == 0 ? 1f : 2f;
+                float speed = i % 2 == 0 ? 1f : 2f;
                 // Even and odd bars use different wave rates. The phase step of 1.3 keeps
                 // neighbours out of step.
-                float hh = 5f + 14f * (0.5f + 0.5f * Wave(m.F, base_, i * 1.3f));
+                float hh = 5f + 14f * (0.5f + 0.5f * Wave(m.F, speed, i * 1.3f));
                 float x = -10.2f + i * 4.3f;
                 m.Shape(RoundRect(x, 10f - hh, 3.4f, hh, 0.8f), Linear(peak, m.C, 90), null, 0.7f, m.C);
                 // cap above the bar
@@ -204,12 +204,12 @@ namespace SensiSync.Core
         {
             // The flake has sixfold symmetry, so the 5° per frame spin repeats visually every 12
             // frames.
-            float sp = m.F * 5;
+            float spin = m.F * 5;
             Func<RectangleF, Brush> ice = Linear(Color.White, Mix(m.C, Color.White, 0.15f), 90);
             Color rim = Mix(m.C, Color.Black, 0.5f);
             for (int i = 0; i < 6; i++)
             {
-                float a = sp + i * 60;
+                float a = spin + i * 60;
                 m.Shape(Move(RoundRect(-0.75f, -10.6f, 1.5f, 10.6f, 0.7f), 0, 0, a, 1), ice, rim, 0.4f);
                 foreach (float d in new[] { -42f, 42f })
                     m.Shape(Move(Move(RoundRect(-0.55f, -3.8f, 1.1f, 3.8f, 0.5f), 0, -5.8f, d, 1), 0, 0, a, 1),
@@ -217,24 +217,24 @@ namespace SensiSync.Core
             }
             m.Shape(Circle(0f, 0f, 2.3f), ice, rim, 0.4f);
             // orbiting star
-            double o = (sp + m.F / 2 * 60 - 90) * Math.PI / 180.0;
+            double o = (spin + m.F / 2 * 60 - 90) * Math.PI / 180.0;
             m.Fill(Star((float)Math.Cos(o) * 10.5f, (float)Math.Sin(o) * 10.5f, 2.2f, m.F * 15),
                 Color.White, true, m.C);
         }
 
         static void DrawPortal(MotifPen m)
         {
-            Color spin = HueShift(m.C, 60);
+            Color shifted = HueShift(m.C, 60);
             m.Shape(Circle(0f, 0f, 10.6f), Solid(Hex(0x0B0820)), m.C, 0.9f, m.C);
             // Arc groups repeat every 120°, so the 30° per frame spin looks identical every four
             // frames.
-            float sp = m.F * 30;
+            float spin = m.F * 30;
             for (int r = 0; r < 3; r++)
                 for (int i = 0; i < 4; i++)
                 {
                     float ro = 9.8f - i * 2.2f;
-                    m.Fill(Sector(0f, 0f, ro, ro - 1.5f, sp + r * 120 + i * 38, 80),
-                        Color.FromArgb(230 - i * 40, (r + i) % 2 == 0 ? m.C : spin), true);
+                    m.Fill(Sector(0f, 0f, ro, ro - 1.5f, spin + r * 120 + i * 38, 80),
+                        Color.FromArgb(230 - i * 40, (r + i) % 2 == 0 ? m.C : shifted), true);
                 }
             // spiraling entering points
             for (int i = 0; i < 4; i++)
@@ -373,10 +373,10 @@ namespace SensiSync.Core
             }
             if (!m.Large)
                 return;
-            float lx2 = -8.4f + (f % 4) * 4.3f;
-            float ly = -0.5f + (f / 4) * 3.4f;
+            float checkX = -8.4f + (f % 4) * 4.3f;
+            float checkY = -0.5f + (f / 4) * 3.4f;
             var check = new GraphicsPath();
-            check.AddLines(new[] { new PointF(lx2 + 0.8f, ly + 1.3f), new PointF(lx2 + 1.5f, ly + 2f), new PointF(lx2 + 2.6f, ly + 0.5f) });
+            check.AddLines(new[] { new PointF(checkX + 0.8f, checkY + 1.3f), new PointF(checkX + 1.5f, checkY + 2f), new PointF(checkX + 2.6f, checkY + 0.5f) });
             m.Stroke(check, Color.White, 0.45f);
         }
 

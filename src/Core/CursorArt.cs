@@ -170,8 +170,8 @@ internal static partial class CursorArt {
             foreach (GlyphPart part in shapes) {
                 RectangleF box = part.Path.GetBounds();
                 Brush b = part.Brush != null ? part.Brush(box)
-                    : (part.Kind == Part.Dim ? (Brush)new SolidBrush(palette.DimFill)
-                    : (part.Kind == Part.Accent && look.Style.Finish != CursorFinish.Solid ? (Brush)new SolidBrush(look.Color) : palette.Fill(box)));
+                    : (part.Kind == Part.Dim ? new SolidBrush(palette.DimFill)
+                    : (part.Kind == Part.Accent && look.Style.Finish != CursorFinish.Solid ? new SolidBrush(look.Color) : palette.Fill(box)));
                 using (b) gr.FillPath(b, part.Path);
             }
             foreach (GlyphPart p in g.Parts) {
