@@ -63,8 +63,8 @@ namespace SensiSync.UI
         }
 
         readonly Bar[] bars = new Bar[4];
-        readonly System.Windows.Forms.Timer timer =
-            new System.Windows.Forms.Timer { Interval = 8 };
+        readonly Timer timer =
+            new Timer { Interval = 8 };
         int percent = 100, gap = 4, thickness = 1;
 
         public bool Running => timer.Enabled;
@@ -129,29 +129,29 @@ namespace SensiSync.UI
             // The mix is a ';'-separated list of Name=style pairs. Wrapping it in ';' lets the
             // first and last pairs match, and keeps a longer name ending in "Arrow" from matching.
             // Style names compare case-sensitively; the active scheme name does not.
-            return (settings.CursorStyle == "cad" || (settings.CursorStyle == "mix" && (";" + settings.CursorMix + ";").Contains(";Arrow=cad;"))) && CursorSchemes.ActiveName().Equals("SensiSync", StringComparison.OrdinalIgnoreCase);
+            return (settings.CursorStyle == CrosshairGeometry.CadStyleId || (settings.CursorStyle == CursorPage.MixId && (";" + settings.CursorMix + ";").Contains(";Arrow=" + CrosshairGeometry.CadStyleId + ";"))) && CursorSchemes.ActiveName().Equals(CursorSchemes.OwnSchemeName, StringComparison.OrdinalIgnoreCase);
         }
 
         void Tick()
         {
             // cbSize must be set before GetCursorInfo, or the call fails.
             var info = new CURSORINFO { cbSize = Marshal.SizeOf(typeof(CURSORINFO)) };
-            Rectangle[] bars;
+            Rectangle[] rects;
             // Bars hide when the call fails, the cursor is hidden, or the cursor is anything but
             // the system's current arrow or cross handle. This makes the cross vanish over text
             // fields.
             if (!GetCursorInfo(ref info) || (info.flags & CURSOR_SHOWING) == 0 || info.hCursor == IntPtr.Zero
                 || info.hCursor != LoadCursor(IntPtr.Zero, new IntPtr(IDC_ARROW)) && info.hCursor != LoadCursor(IntPtr.Zero, new IntPtr(IDC_CROSS)))
             {
-                foreach (var b in this.bars) Hide(b);
+                foreach (var b in bars) Hide(b);
                 return;
             }
             // Uses the bounds of the monitor under the cursor, so the cross stays on that screen.
-            bars = CrosshairGeometry.Bars(info.ptScreenPos, Screen.FromPoint(info.ptScreenPos).Bounds, percent, gap, thickness);
-            for (int i = 0; i < this.bars.Length; i++)
+            rects = CrosshairGeometry.Bars(info.ptScreenPos, Screen.FromPoint(info.ptScreenPos).Bounds, percent, gap, thickness);
+            for (int i = 0; i < bars.Length; i++)
             {
-                var b = this.bars[i];
-                var bounds = bars[i];
+                var b = bars[i];
+                var bounds = rects[i];
                 // A bar is moved only when its rectangle changed or it was hidden, so a still
                 // cursor costs no window calls.
                 if (bounds.IsEmpty) Hide(b);

@@ -214,7 +214,7 @@ namespace SensiSync.UI
             sw.CheckedChanged += delegate { Effect(() => PointerEffects.Set(effect, sw.Checked), name + ": " + (sw.Checked ? "ligado" : "desligado") + "."); };
         }
 
-        private void Effect(System.Action action, string message)
+        private void Effect(Action action, string message)
         {
             // While loading, the switches are being set from the values just read from Windows, so
             // they must not be written back or announced. When the effects API is missing, every
@@ -268,7 +268,7 @@ namespace SensiSync.UI
             // Disposal is deferred until after the current event finishes, rather than run inside
             // the menu's own Closed handler. The rendered menu images are owned by this list and
             // are freed together with the menu.
-            menu.Closed += delegate { BeginInvoke((System.Action)(() => { menu.Dispose(); images.ForEach(i => i.Dispose()); })); };
+            menu.Closed += delegate { BeginInvoke((Action)(() => { menu.Dispose(); images.ForEach(i => i.Dispose()); })); };
             menu.Show(Cursor.Position);
         }
 
@@ -325,7 +325,7 @@ namespace SensiSync.UI
         /// <summary>
         /// A tag that is not a CursorMotion counts as no animation.
         /// </summary>
-        private CursorMotion Motion { get { return motionDrop.SelectedTag is CursorMotion ? (CursorMotion)motionDrop.SelectedTag : CursorMotion.None; } }
+        private CursorMotion Motion { get { return motionDrop.SelectedTag is CursorMotion motion ? motion : CursorMotion.None; } }
 
         private void UpdateCadValue()
         {
@@ -356,7 +356,7 @@ namespace SensiSync.UI
                 // If listing installed schemes fails, the installed category is simply empty.
                 try { schemes = CursorSchemes.Installed(); } catch { }
                 var active = CursorSchemes.ActiveName();
-                bool ownActive = active.Equals("SensiSync", StringComparison.OrdinalIgnoreCase);
+                bool ownActive = active.Equals(CursorSchemes.OwnSchemeName, StringComparison.OrdinalIgnoreCase);
                 categories = CursorArt.Categories().Select(c => new GalleryItem { Category = c.Category, Members = c.Styles.Select(st =>
                     new GalleryItem { Style = st, Active = ownActive && settings.CursorStyle == st.Id }).ToList() }).ToList();
                 categories.Add(new GalleryItem { Category = "Instalados no Windows", Members = schemes.Select(sc =>
@@ -446,7 +446,7 @@ namespace SensiSync.UI
             secondaryChips.Enabled = secondaryLabel.Enabled = isStyle && item.Style.UsesColor;
             glowSwitch.Enabled = shadowSwitch.Enabled = badgeSwitch.Enabled = isStyle;
             motionDrop.Enabled = motionLabel.Enabled = isStyle;
-            bool cad = isStyle && item.Style.Id == "cad";
+            bool cad = isStyle && item.Style.Id == CrosshairGeometry.CadStyleId;
             secondaryLabel.Visible = secondaryChips.Visible = !cad;
             cadLabel.Visible = cadSwitch.Visible = cadSlider.Visible = cadValue.Visible = cad;
             bool animated = isStyle && CursorArt.IsAnimated(LookFor(item.Style), CursorRole.Arrow);
@@ -455,7 +455,7 @@ namespace SensiSync.UI
             {
                 preview.Animated = true;
                 preview.IsAnimatedRole = role => CursorArt.IsAnimated(LookFor(item.Style), role);
-                preview.SetSource((role, size, frame) => { Point hs; return CursorArt.Render(LookFor(item.Style), role, size, frame, out hs); });
+                preview.SetSource((role, size, frame) => CursorArt.Render(LookFor(item.Style), role, size, frame, out _));
             }
             else
             {
@@ -476,7 +476,7 @@ namespace SensiSync.UI
             preview.HintText = "Clique num ponteiro para escolher de qual estilo ele vem";
             // In a mix, the Normal pointer's style decides whether the CAD crosshair row replaces
             // the secondary colour row.
-            bool cad = MixStyle(CursorRole.Arrow).Id == "cad";
+            bool cad = MixStyle(CursorRole.Arrow).Id == CrosshairGeometry.CadStyleId;
             swatches.Enabled = colorLabel.Enabled = secondaryChips.Enabled = secondaryLabel.Enabled = true;
             glowSwitch.Enabled = shadowSwitch.Enabled = badgeSwitch.Enabled = motionDrop.Enabled = motionLabel.Enabled = true;
             secondaryLabel.Visible = secondaryChips.Visible = !cad;
@@ -485,7 +485,7 @@ namespace SensiSync.UI
             customCard.Subtitle = "Montar o seu · " + (count == 0 ? "tudo igual ao Normal" : (count == 1 ? "1 ponteiro escolhido" : count + " ponteiros escolhidos"));
             preview.Animated = true;
             preview.IsAnimatedRole = role => CursorArt.IsAnimated(MixLook(role), role);
-            preview.SetSource((role, size, frame) => { Point hs; return CursorArt.Render(MixLook(role), role, size, frame, out hs); });
+            preview.SetSource((role, size, frame) => CursorArt.Render(MixLook(role), role, size, frame, out _));
             if (userPicked) status.Show("Montar o seu: clique num ponteiro da prévia (Normal, Link, Texto…) e escolha de qual estilo ele vem. Os ponteiros que não aparecem na prévia seguem o Normal.", Tone.Info);
         }
 
@@ -558,38 +558,37 @@ namespace SensiSync.UI
                 else paths = item.Scheme.Paths;
 
                 var current = CursorSchemes.CurrentPaths();
-                var @final = new string[CursorSchemes.RoleNames.Length];
-                var changed = new string[@final.Length];
+                var final = new string[CursorSchemes.RoleNames.Length];
+                var changed = new string[final.Length];
                 // Each role position takes the new file only when the role is selected and the
                 // generated or scheme set has an entry for it. Every other role keeps the file
                 // that is in use now. The (CursorRole)i cast relies on the enum order matching the
                 // RoleNames order.
-                for (int i = 0; i < @final.Length; i++)
+                for (int i = 0; i < final.Length; i++)
                 {
                     bool included = roles.Contains((CursorRole)i);
                     // changed holds only the new files, so the loadability check tests just what
                     // this apply brings in. Roles that are left untouched stay null here.
                     changed[i] = included && i < paths.Length ? paths[i] : null;
-                    @final[i] = included && i < paths.Length ? paths[i] : current[i];
+                    final[i] = included && i < paths.Length ? paths[i] : current[i];
                 }
                 // A Windows scheme keeps its own name only when it goes onto the whole set.
                 // Partial applies and generated styles are always registered under "SensiSync".
-                // Scope 2 is used only for system schemes.
+                // Scheme Source 2 is used only for system schemes.
                 bool wholeSet = rolesButton.All;
-                var schemeName = wholeSet && item.Scheme != null ? item.Scheme.Name : "SensiSync";
-                int scope = wholeSet && item.Scheme != null ? (item.Scheme.IsSystem ? 2 : 1) : 1;
-                Func<List<string>> unopenable = () => CursorSchemes.Unloadable(changed);
+                var schemeName = wholeSet && item.Scheme != null ? item.Scheme.Name : CursorSchemes.OwnSchemeName;
+                int schemeSource = wholeSet && item.Scheme != null ? (item.Scheme.IsSystem ? 2 : 1) : 1;
                 // A null result means the check could not run because the native API is missing.
                 // An empty list means Windows opened every file. Any unopenable file throws before
                 // the registry is touched.
-                var bad = NativeOrNull(unopenable);
+                var bad = NativeOrNull(() => CursorSchemes.Unloadable(changed));
                 if (bad != null && bad.Count > 0) throw new InvalidOperationException("O Windows não conseguiu abrir estes ponteiros: " + string.Join(", ", bad));
                 Log.Write(bad == null ? "Verificação dos arquivos indisponível (fora do Windows)" : "Windows abriu todos os arquivos de ponteiro");
                 // The pre-SensiSync pointer set is saved only the first time. The undo entry is
                 // pushed only after Apply succeeds, so a failed apply leaves no dead undo step.
                 CursorSchemes.SaveOriginalOnce(before);
-                if (schemeName == "SensiSync") CursorSchemes.Register(schemeName, @final);
-                CursorSchemes.Apply(schemeName, @final, scope);
+                if (schemeName == CursorSchemes.OwnSchemeName) CursorSchemes.Register(schemeName, final);
+                CursorSchemes.Apply(schemeName, final, schemeSource);
                 CursorSchemes.SetSizeStep(step);
                 before.Style = settings.CursorStyle;
                 undo.Push(before);
@@ -718,7 +717,7 @@ namespace SensiSync.UI
             crosshair.Sync(settings);
             var sel = gallery.Selected;
             var active = CursorSchemes.ActiveName();
-            bool ownActive = active.Equals("SensiSync", StringComparison.OrdinalIgnoreCase);
+            bool ownActive = active.Equals(CursorSchemes.OwnSchemeName, StringComparison.OrdinalIgnoreCase);
             foreach (var i in allItems)
                 i.Active = i.IsMix ? ownActive && settings.CursorStyle == MixId
                     : i.Style != null ? ownActive && settings.CursorStyle == i.Style.Id
@@ -774,17 +773,17 @@ namespace SensiSync.UI
             motionDrop.SetBounds(inner, rowY, halfW, Theme.S(36));
             rolesLabel.SetBounds(inner + halfW + Theme.S(12), rowY - Theme.S(20), halfW, Theme.S(16));
             rolesButton.SetBounds(inner + halfW + Theme.S(10), rowY, w - halfW - Theme.S(10), Theme.S(36));
-            int sy = rowY - Theme.S(20) - Theme.S(36);
-            glowSwitch.Location = new Point(inner, sy);
-            shadowSwitch.Location = new Point(glowSwitch.Right + Theme.S(18), sy);
-            badgeSwitch.Location = new Point(shadowSwitch.Right + Theme.S(18), sy);
-            int sizeSliderY = sy - Theme.S(34);
+            int switchY = rowY - Theme.S(20) - Theme.S(36);
+            glowSwitch.Location = new Point(inner, switchY);
+            shadowSwitch.Location = new Point(glowSwitch.Right + Theme.S(18), switchY);
+            badgeSwitch.Location = new Point(shadowSwitch.Right + Theme.S(18), switchY);
+            int sizeSliderY = switchY - Theme.S(34);
             sizeSlider.SetBounds(inner - Theme.S(6), sizeSliderY, w + Theme.S(12), Theme.S(28));
-            int sl2 = sizeSliderY - Theme.S(32);
-            sizeLabel.SetBounds(inner + Theme.S(2), sl2, Theme.S(70), Theme.S(30));
-            sizeChips.SetBounds(inner + Theme.S(74), sl2, Math.Max(Theme.S(120), w - Theme.S(74) - Theme.S(84)), Theme.S(30));
-            sizeValue.SetBounds(cw - inner - Theme.S(84), sl2, Theme.S(84), Theme.S(30));
-            int secondaryY = sl2 - Theme.S(40);
+            int sizeRowY = sizeSliderY - Theme.S(32);
+            sizeLabel.SetBounds(inner + Theme.S(2), sizeRowY, Theme.S(70), Theme.S(30));
+            sizeChips.SetBounds(inner + Theme.S(74), sizeRowY, Math.Max(Theme.S(120), w - Theme.S(74) - Theme.S(84)), Theme.S(30));
+            sizeValue.SetBounds(cw - inner - Theme.S(84), sizeRowY, Theme.S(84), Theme.S(30));
+            int secondaryY = sizeRowY - Theme.S(40);
             secondaryChips.SetBounds(inner, secondaryY, w, Theme.S(30));
             secondaryLabel.SetBounds(inner + Theme.S(2), secondaryY - Theme.S(20), Theme.S(160), Theme.S(16));
             // The CAD row occupies the same place as the secondary colour row. OnSelection keeps

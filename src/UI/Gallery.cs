@@ -226,9 +226,9 @@ namespace SensiSync.UI
             foreach (var (item, rect) in tiles)
             {
                 if (item.Category != null) { PaintCategory(g, item, rect, icon); continue; }
-                bool on = ReferenceEquals(item, selected), ho = ReferenceEquals(item, hover);
-                Theme.FillRound(g, ho ? Theme.Mix(Theme.Raised, Theme.Accent, 0.06f) : Theme.Raised, rect, Theme.S(12f));
-                Theme.DrawRound(g, on ? Theme.Accent : ho ? Theme.InputBorder : Theme.CardBorder, rect, Theme.S(12f),
+                bool on = ReferenceEquals(item, selected), hovered = ReferenceEquals(item, hover);
+                Theme.FillRound(g, hovered ? Theme.Mix(Theme.Raised, Theme.Accent, 0.06f) : Theme.Raised, rect, Theme.S(12f));
+                Theme.DrawRound(g, on ? Theme.Accent : hovered ? Theme.InputBorder : Theme.CardBorder, rect, Theme.S(12f),
                     on ? Theme.S(2f) : 1f);
 
                 var prev = new Rectangle(rect.X + Theme.S(8), rect.Y + Theme.S(8), rect.Width - Theme.S(16), Theme.S(62));
@@ -242,8 +242,7 @@ namespace SensiSync.UI
                             prev.Y + (prev.Height - icon) / 2, icon, icon));
                 }
 
-                var name = item.Title;
-                Theme.DrawText(g, name, Theme.Semi(9.5f), Theme.Text,
+                Theme.DrawText(g, item.Title, Theme.Semi(9.5f), Theme.Text,
                     new Rectangle(rect.X + Theme.S(12), rect.Bottom - Theme.S(46), rect.Width - Theme.S(20), Theme.S(20)),
                     TextFormatFlags.VerticalCenter);
                 Theme.DrawText(g, item.Subtitle, Theme.Ui(7.75f), Theme.TextDim,
@@ -279,11 +278,11 @@ namespace SensiSync.UI
         /// <summary>Azulejo de categoria: até três prévias dos membros + “›”.</summary>
         private void PaintCategory(Graphics g, GalleryItem cat, Rectangle rect, int icon)
         {
-            bool ho = ReferenceEquals(cat, hover);
-            using (var bg = new LinearGradientBrush(rect, ho ? Theme.Mix(Theme.Raised, Theme.Accent, 0.10f) : Theme.Raised,
+            bool hovered = ReferenceEquals(cat, hover);
+            using (var bg = new LinearGradientBrush(rect, hovered ? Theme.Mix(Theme.Raised, Theme.Accent, 0.10f) : Theme.Raised,
                 Theme.Mix(Theme.Raised, Theme.Teal, 0.08f), 90f))
                 Theme.FillRound(g, bg, rect, Theme.S(12f));
-            Theme.DrawRound(g, ho ? Theme.Accent : Theme.CardBorder, rect, Theme.S(12f), ho ? Theme.S(1.5f) : 1f);
+            Theme.DrawRound(g, hovered ? Theme.Accent : Theme.CardBorder, rect, Theme.S(12f), hovered ? Theme.S(1.5f) : 1f);
 
             var prev = new Rectangle(rect.X + Theme.S(8), rect.Y + Theme.S(8), rect.Width - Theme.S(16), Theme.S(62));
             Theme.FillRound(g, Theme.Input, prev, Theme.S(9f));
@@ -312,7 +311,7 @@ namespace SensiSync.UI
                 TextFormatFlags.VerticalCenter);
 
             float cx = rect.Right - Theme.S(18), cy = rect.Bottom - Theme.S(28);
-            using (var arrow = new Pen(ho ? Theme.Accent : Theme.TextMuted, Theme.S(1.8f)) { StartCap = LineCap.Round, EndCap = LineCap.Round })
+            using (var arrow = new Pen(hovered ? Theme.Accent : Theme.TextMuted, Theme.S(1.8f)) { StartCap = LineCap.Round, EndCap = LineCap.Round })
                 g.DrawLines(arrow, new[] { new PointF(cx - Theme.S(3), cy - Theme.S(5)), new PointF(cx + Theme.S(2), cy),
                     new PointF(cx - Theme.S(3), cy + Theme.S(5)) });
 
@@ -348,7 +347,7 @@ namespace SensiSync.UI
         /// <summary>
         /// At 70 ms per tick, frames wrap at 12, so one cycle lasts 840 ms.
         /// </summary>
-        private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 70 };
+        private readonly Timer timer = new Timer { Interval = 70 };
         private Func<CursorRole, int, int, Bitmap?>? source;
         private int frame;
         private bool light;
@@ -360,7 +359,7 @@ namespace SensiSync.UI
         public bool Animated { get; set; }
         public event Action<CursorRole>? CellClicked;
 
-        private int Hint => Theme.S(22);
+        private int HintHeight => Theme.S(22);
 
         public CursorPreview()
         {
@@ -393,10 +392,10 @@ namespace SensiSync.UI
             {
                 // Any click in the bottom strip toggles the background, not only a click on the
                 // right-hand text.
-                if (e.Y >= Height - Hint) { light = !light; Invalidate(); }
+                if (e.Y >= Height - HintHeight) { light = !light; Invalidate(); }
                 else
                 {
-                    int cellW = Width / 4, rowH = (Height - Hint) / 2;
+                    int cellW = Width / 4, rowH = (Height - HintHeight) / 2;
                     // Clamping maps the leftover pixels on the right and bottom to the last column
                     // and row. With Width 401, cellW is 100 and X 400 gives col 4, clamped to 3.
                     // Max(1) avoids dividing by zero on a tiny control.
@@ -429,7 +428,7 @@ namespace SensiSync.UI
             g.ResetClip();
             Theme.DrawRound(g, Theme.CardBorder, full, Theme.S(12f), 1f);
 
-            int hint = Hint, cols = 4, rows = 2;
+            int hint = HintHeight, cols = 4, rows = 2;
             int cellW = Width / cols, cellH = (Height - hint) / rows;
             // The size is at most CursorPixels and shrinks to fit the cell above its label, but
             // never goes below 16. With cellW 120 and cellH 100, min(32, 104, 74) gives 32.

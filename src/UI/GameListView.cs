@@ -81,13 +81,12 @@ namespace SensiSync.UI
         /// <summary>Column left edges/width, leaving the action-button strip clear on the right.</summary>
         Rectangle[] Columns()
         {
-            string[] hs = Headers;
             // Usable width leaves out the padding on both sides, the action strip and the
             // scrollbar gutter. Column widths are truncated, so a few pixels may stay unused.
             int usable = Width - Pad * 2 - ActionW - Gutter;
-            Rectangle[] cols = new Rectangle[hs.Length];
+            Rectangle[] cols = new Rectangle[Headers.Length];
             int x = Pad;
-            for (int i = 0; i < hs.Length; i++)
+            for (int i = 0; i < Headers.Length; i++)
             {
                 int w = (int)(usable * Weights[i]);
                 cols[i] = new Rectangle(x, 0, w, 0);
@@ -309,7 +308,7 @@ namespace SensiSync.UI
             // Action button.
             if (string.IsNullOrEmpty(row.Action)) return;
             Rectangle ar = ActionRect(rr);
-            bool showAction = hover && hoverAction;
+            bool actionHovered = hover && hoverAction;
             Font af = Theme.Semi(9f);
             if (!row.ActionEnabled)
             {
@@ -332,13 +331,13 @@ namespace SensiSync.UI
             }
             else if (row.ActionKind == ButtonKind.Primary)
             {
-                Theme.FillRound(g, showAction ? Theme.AccentHover : Theme.Accent, ar, Theme.S(8f));
+                Theme.FillRound(g, actionHovered ? Theme.AccentHover : Theme.Accent, ar, Theme.S(8f));
                 Theme.DrawText(g, row.Action, af, Theme.OnAccent, ar, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
             else
             {
                 Theme.FillRound(g, hover ? Theme.Input : Theme.Raised, ar, Theme.S(8f));
-                Theme.DrawRound(g, showAction ? Theme.Accent : Theme.InputBorder, ar, Theme.S(8f), 1f);
+                Theme.DrawRound(g, actionHovered ? Theme.Accent : Theme.InputBorder, ar, Theme.S(8f), 1f);
                 Theme.DrawText(g, row.Action, af, Theme.Text, ar, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
         }

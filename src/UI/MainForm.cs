@@ -19,7 +19,7 @@ internal sealed class MainForm : Form
     private const string AppName = "SensiSync";
     private const string SiteUrl = "https://orbita-software.example/?utm_source=sensisync&utm_medium=app";
 
-    // Page 1 - sensitivity
+    // Sensitivity page
     private readonly Card refCard = new Card { Title = "REFERÊNCIA · COUNTER-STRIKE 2" };
     private readonly Card winCard = new Card { Title = "WINDOWS · VELOCIDADE", Subtitle = "desktop e jogos sem raw input" };
     private readonly Card gamesCard = new Card { Title = "JOGOS", Subtitle = "valores para ficar igual ao seu CS2 (mesmo cm/360)" };
@@ -89,7 +89,7 @@ internal sealed class MainForm : Form
 
         // The executable's own icon is used when it can be extracted. Otherwise a generated 32px
         // icon is used.
-        try { Icon = Icon.ExtractAssociatedIcon(System.Windows.Forms.Application.ExecutablePath); }
+        try { Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath); }
         catch { Icon = Theme.CreateIcon(32); }
 
         header.SetTabs("Sensibilidade", "Ponteiros");
@@ -151,7 +151,7 @@ internal sealed class MainForm : Form
     {
         base.OnHandleCreated(e);
         DarkTitleBar.Apply(Handle, Theme.Header);
-        System.Windows.Forms.Application.AddMessageFilter(new WheelRouter(this));
+        Application.AddMessageFilter(new WheelRouter(this));
     }
 
     protected override void OnShown(EventArgs e)
@@ -263,7 +263,7 @@ internal sealed class MainForm : Form
         sensPage.Bounds = page;
         cursorPage.Bounds = page;
 
-        // Page 1 · sensitivity
+        // Sensitivity page
         int sy = 0;
         int refH = Theme.S(222);
         // The reference card takes 57% of the row width, and the Windows card gets the rest.

@@ -186,12 +186,12 @@ namespace SensiSync.UI
             int brandY = monoY + Theme.Measure("VK", monoFont).Height
                 - Theme.Measure("E", brandFont).Height - Theme.S(1);
             // The returned x, just past the spaced label, places the hover arrow right after it.
-            int eAfter = Theme.DrawSpaced(g, Brand, brandFont,
+            int brandRight = Theme.DrawSpaced(g, Brand, brandFont,
                 hoverBrand ? Theme.Accent : Color.FromArgb(140, 255, 255, 255),
                 afterMono, brandY, Theme.S(2));
             if (hoverBrand)
                 Theme.DrawText(g, "↗", brandFont, Theme.Accent,
-                    new Rectangle(eAfter + Theme.S(2), brandY - Theme.S(2), Theme.S(16),
+                    new Rectangle(brandRight + Theme.S(2), brandY - Theme.S(2), Theme.S(16),
                         Theme.Measure("E", brandFont).Height + Theme.S(4)), TextFormatFlags.VerticalCenter);
 
             Theme.DrawText(g, "SensiSync", Theme.Heavy(17f), Color.White,
@@ -334,14 +334,14 @@ namespace SensiSync.UI
         {
             Graphics g = e.Graphics;
             var f = Theme.Semi(8.5f);
-            int lw = Theme.Measure(address + "  ↗", f).Width;
+            int addressWidth = Theme.Measure(address + "  ↗", f).Width;
             // The address block is pinned to the right edge. The lead is right-aligned into the
             // space left of it, less a 4 gap, so the two read as one phrase.
-            int start = Width - lw;
+            int start = Width - addressWidth;
             Theme.DrawText(g, lead, Theme.Ui(8.5f), Theme.TextDim,
                 new Rectangle(0, 0, start - Theme.S(4), Height), TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
             var c = hover ? Theme.AccentHover : Theme.Accent;
-            Theme.DrawText(g, address + "  ↗", f, c, new Rectangle(start, 0, lw, Height), TextFormatFlags.VerticalCenter);
+            Theme.DrawText(g, address + "  ↗", f, c, new Rectangle(start, 0, addressWidth, Height), TextFormatFlags.VerticalCenter);
             if (hover)
                 using (var pen = new Pen(Theme.Alpha(c, 160)))
                     g.DrawLine(pen, start, Height - Theme.S(4), Width - Theme.S(14), Height - Theme.S(4));

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 using System.Linq;
 using System.Windows.Forms;
+using SensiSync.Core;
 
 namespace SensiSync.UI;
 
@@ -37,7 +39,7 @@ internal sealed class ColorSwatches : PaintedControl
         }
     }
 
-    private int D => Theme.S(24);
+    private int Diameter => Theme.S(24);
     private int Step => Theme.S(31);
     /// <summary>
     /// Never below 1, so a very narrow control still lays out and does not divide by zero. At scale
@@ -48,7 +50,7 @@ internal sealed class ColorSwatches : PaintedControl
     /// <summary>
     /// Row-major grid. With 6 columns, index 7 is column 1, row 1, at (35, 35).
     /// </summary>
-    private Rectangle SwatchRect(int i) => new(i % Columns * Step + Theme.S(4), i / Columns * Step + Theme.S(4), D, D);
+    private Rectangle SwatchRect(int i) => new(i % Columns * Step + Theme.S(4), i / Columns * Step + Theme.S(4), Diameter, Diameter);
     /// <summary>
     /// The loop runs to Presets.Length inclusive, so the index one past the last preset is the
     /// custom slot. The hit area reaches 3 px past each swatch so the ring counts as part of it.
@@ -190,16 +192,16 @@ internal sealed class ChoiceChips : PaintedControl
 /// </summary>
 internal sealed class RolesButton : Control
 {
-    private static readonly SensiSync.Core.CursorRole[] AllRoles =
-        (SensiSync.Core.CursorRole[])Enum.GetValues(typeof(SensiSync.Core.CursorRole));
+    private static readonly CursorRole[] AllRoles =
+        (CursorRole[])Enum.GetValues(typeof(CursorRole));
 
     private readonly ModernButton button = new("", ButtonKind.Secondary) { Chevron = true, Dock = DockStyle.Fill };
     private readonly ContextMenuStrip menu = new() { Renderer = new DarkMenuRenderer(), ShowImageMargin = false, ShowCheckMargin = true };
-    private readonly System.Collections.Generic.Dictionary<SensiSync.Core.CursorRole, ToolStripMenuItem> roleItems = new();
+    private readonly Dictionary<CursorRole, ToolStripMenuItem> roleItems = new();
     /// <summary>
     /// Starts with every role, matching the items, which are created checked.
     /// </summary>
-    private readonly System.Collections.Generic.HashSet<SensiSync.Core.CursorRole> selected = new(AllRoles);
+    private readonly HashSet<CursorRole> selected = new(AllRoles);
     private bool closeAllowed;
     public event EventHandler? Changed;
 
@@ -212,54 +214,54 @@ internal sealed class RolesButton : Control
 
         // presets, then one checkbox per slot
         AddPreset("Todos os ponteiros");
-        AddPreset("Só a seta normal", SensiSync.Core.CursorRole.Arrow);
-        AddPreset("Seta, mão e texto", SensiSync.Core.CursorRole.Arrow, SensiSync.Core.CursorRole.Hand, SensiSync.Core.CursorRole.IBeam);
-        AddPreset("Seta e ocupado", SensiSync.Core.CursorRole.Arrow, SensiSync.Core.CursorRole.Wait, SensiSync.Core.CursorRole.AppStarting);
+        AddPreset("Só a seta normal", CursorRole.Arrow);
+        AddPreset("Seta, mão e texto", CursorRole.Arrow, CursorRole.Hand, CursorRole.IBeam);
+        AddPreset("Seta e ocupado", CursorRole.Arrow, CursorRole.Wait, CursorRole.AppStarting);
         menu.Items.Add(new ToolStripSeparator());
 
         foreach (var role in AllRoles)
         {
-            var item = new ToolStripMenuItem(SensiSync.Core.CursorSchemes.Label(role)) { CheckOnClick = true, Checked = true, ForeColor = Theme.Text };
-            item.CheckedChanged += (_, __) => { if (item.Checked) selected.Add(role); else selected.Remove(role); Refresh2(); };
+            var item = new ToolStripMenuItem(CursorSchemes.Label(role)) { CheckOnClick = true, Checked = true, ForeColor = Theme.Text };
+            item.CheckedChanged += (_, __) => { if (item.Checked) selected.Add(role); else selected.Remove(role); OnSelectionChanged(); };
             roleItems[role] = item;
             menu.Items.Add(item);
         }
         // keep it open while toggling; presets close it themselves
         menu.Closing += (_, e) => { if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && !closeAllowed) e.Cancel = true; closeAllowed = false; };
         button.Click += (_, __) => menu.Show(this, new Point(0, Height + Theme.S(4)));
-        Refresh2();
+        OnSelectionChanged();
     }
 
     /// <summary>Chosen slots.</summary>
-    public System.Collections.Generic.IReadOnlyCollection<SensiSync.Core.CursorRole> Selected => selected;
-    public bool Contains(SensiSync.Core.CursorRole role) => selected.Contains(role);
+    public IReadOnlyCollection<CursorRole> Selected => selected;
+    public bool Contains(CursorRole role) => selected.Contains(role);
     public bool All => selected.Count == AllRoles.Length;
 
-    public void Set(System.Collections.Generic.IEnumerable<SensiSync.Core.CursorRole> roles)
+    public void Set(IEnumerable<CursorRole> roles)
     {
-        var set = new System.Collections.Generic.HashSet<SensiSync.Core.CursorRole>(roles);
+        var set = new HashSet<CursorRole>(roles);
         // Each Checked change goes through CheckedChanged, which updates selected and raises
         // Changed. One Set can therefore raise Changed once per flipped item, plus once more
         // below.
         foreach (var kv in roleItems) kv.Value.Checked = set.Contains(kv.Key);
-        Refresh2();
+        OnSelectionChanged();
     }
 
     /// <summary>
     /// Goes through the menu item so selected and the button label stay in step.
     /// </summary>
-    public void Toggle(SensiSync.Core.CursorRole role) => roleItems[role].Checked = !roleItems[role].Checked;
+    public void Toggle(CursorRole role) => roleItems[role].Checked = !roleItems[role].Checked;
 
-    private void Refresh2()
+    private void OnSelectionChanged()
     {
         button.Text = selected.Count == AllRoles.Length ? "Todos os ponteiros (17)"
             : selected.Count == 0 ? "Nenhum ponteiro"
-            : selected.Count == 1 ? SensiSync.Core.CursorSchemes.Label(selected.First())
+            : selected.Count == 1 ? CursorSchemes.Label(selected.First())
             : $"{selected.Count} ponteiros";
         Changed?.Invoke(this, EventArgs.Empty);
     }
 
-    private void AddPreset(string text, params SensiSync.Core.CursorRole[] roles)
+    private void AddPreset(string text, params CursorRole[] roles)
     {
         var item = new ToolStripMenuItem(text) { ForeColor = Theme.Accent };
         // An empty role list means all roles. The flag is set before Close so this close is not

@@ -42,7 +42,7 @@ namespace SensiSync.UI
                 // The signed wheel delta is the high word of WParam. The short cast keeps the
                 // sign: 0x0078 is 120 (one notch up) and 0xFF88 is -120. Returning true consumes
                 // the message, so the focused control does not also scroll.
-                if (c is IWheelTarget) { ((IWheelTarget)c).OnWheel(unchecked((short)(((long)m.WParam >> 16) & 0xFFFF))); return true; }
+                if (c is IWheelTarget wheelTarget) { wheelTarget.OnWheel(unchecked((short)(((long)m.WParam >> 16) & 0xFFFF))); return true; }
                 // Returning false lets the original recipient get the message. The InputBox's own
                 // MouseWheel handler then decides whether to nudge.
                 if (c is InputBox) return false; // the numeric field scrolls itself
