@@ -10,7 +10,7 @@ using Xunit;
 namespace SensiSync.Tests
 {
     /// <summary>
-    /// The pointer art, the .cur/.ani pack and the registry scheme (P1–P7). Files go to a temporary
+    /// The pointer art, the .cur/.ani pack and the registry scheme. Files go to a temporary
     /// folder that is also LocalAppData ($XDG_DATA_HOME); the registry keys the pointer page writes
     /// in Mono's registry, and the system schemes in its machine registry, are put back as they were.
     /// </summary>

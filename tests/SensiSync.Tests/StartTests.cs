@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SensiSync.Tests
 {
-    /// <summary>The updater hand-off at start (O2), with a script standing in for nl-atualiza.exe.</summary>
+    /// <summary>The updater hand-off at start, with a script standing in for nl-atualiza.exe.</summary>
     public sealed class StartTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "sensisync-start-" + Guid.NewGuid().ToString("N"));

@@ -9,8 +9,8 @@ using Xunit;
 namespace SensiSync.Tests
 {
     /// <summary>
-    /// The code that calls Windows itself (S9's pointer speed, P4's check that Windows loads every
-    /// pointer file, P8's pointer effects), run here through the user32/kernel32 stand-ins of
+    /// The code that calls Windows itself (the pointer speed, the check that Windows loads every
+    /// pointer file, the pointer effects), run here through the user32/kernel32 stand-ins of
     /// stubs/ that the build puts beside the tests.
     /// </summary>
     public sealed class WindowsTests : IDisposable
